@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace com.ultimate.pelmerex.tv
+{
+    public class ApplicationPauseControl : MonoBehaviour
+    {
+    }
+}

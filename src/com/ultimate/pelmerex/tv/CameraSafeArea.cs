@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace com.ultimate.pelmerex.tv
+{
+    [RequireComponent(typeof(Camera))]
+    public class CameraSafeArea : MonoBehaviour
+    {
+    }
+}

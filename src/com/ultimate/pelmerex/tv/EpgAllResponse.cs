@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+using Newtonsoft.Json;
+
+namespace com.ultimate.pelmerex.tv
+{
+    /// <summary>
+    /// Full guide data sent under "data".
+    /// </summary>
+    public class EpgAllResponse
+    {
+        [JsonProperty("data")]
+        public List<EpgAllDTO> EpgAllList { get; set; }
+    }
+}

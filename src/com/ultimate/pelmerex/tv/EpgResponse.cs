@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+using Newtonsoft.Json;
+
+namespace com.ultimate.pelmerex.tv
+{
+    /// <summary>
+    /// Guide entries sent under "data".
+    /// </summary>
+    public class EpgResponse
+    {
+        [JsonProperty("data")]
+        public List<EpgDTO> EpgList { get; set; }
+    }
+}
