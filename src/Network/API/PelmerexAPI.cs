@@ -6,7 +6,6 @@ using Network.API.Dto.Response;
 using BestHTTP;
 using Newtonsoft.Json;
 using UnityEngine;
-using Base.Dto.Request;
 
 namespace Network.API
 {

@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
-using Base.Dto.Request;
 using BestHTTP;
 using com.ultimate.pelmerex.tv;
 using Controllers.Network;
-using Network.API.Dto.MessageDltData;
 using Network.API.Dto.Request;
 using UnityEngine;
 

@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using BestHTTP;
+using Network.API;
 
 namespace com.ultimate.pelmerex.tv
 {

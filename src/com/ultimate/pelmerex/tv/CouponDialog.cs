@@ -1,5 +1,5 @@
 using System.Collections;
-using SimpleJSON;
+using Network.API;
 using BestHTTP;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -1,4 +1,5 @@
 using BestHTTP;
+using Network.API;
 using UnityEngine;
 using UnityEngine.UI;
 

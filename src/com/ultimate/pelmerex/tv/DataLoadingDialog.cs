@@ -1,4 +1,3 @@
-using SimpleJSON;
 using BestHTTP;
 using UnityEngine;
 using UnityEngine.EventSystems;

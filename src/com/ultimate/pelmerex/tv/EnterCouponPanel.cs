@@ -1,5 +1,6 @@
 using System.Collections;
 using BestHTTP;
+using Network.API;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -1,5 +1,4 @@
 using System.Collections;
-using SimpleJSON;
 using BestHTTP;
 using UnityEngine;
 using UnityEngine.EventSystems;

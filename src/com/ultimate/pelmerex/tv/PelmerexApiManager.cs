@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Net;
 using BestHTTP;
-using SimpleJSON;
+using Network.API;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -46,12 +46,19 @@ namespace com.ultimate.pelmerex.tv
         private HTTPRequest _getChannelUrlRequest;
         private HTTPRequest _loadChannelListRequest;
         private HTTPRequest _loadEpgRequest;
+        private HTTPRequest _applicationInfoRequest;
         private Coroutine _hideErrorMessageCoroutine;
         private AirApiManager _airApiManager;
 
         private void Start()
         {
             _airApiManager = new AirApiManager(this);
+            _applicationInfoRequest = PelmerexAPI.GetApplicationInfo(data =>
+            {
+                var update = data.packageList.Find(app => app.PackageName == Application.identifier &&
+                                                          app.VersionNumber > int.Parse(Application.version));
+                if (update != null) _updateAppDialog.ShowPanel(update);
+            }, (code, message) => { });
         }
 
         private void OnDestroy()
@@ -62,6 +69,7 @@ namespace com.ultimate.pelmerex.tv
         private void OnDisable()
         {
             AbortRequests();
+            Utils.AbortRequest(_applicationInfoRequest);
         }
 
 

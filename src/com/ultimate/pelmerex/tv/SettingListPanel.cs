@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Net;
 using BestHTTP;
+using Network.API;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

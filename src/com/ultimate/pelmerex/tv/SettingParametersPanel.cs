@@ -5,6 +5,8 @@ using System;
 using System.Collections;
 using System.Linq;
 using I2.Loc;
+using BestHTTP;
+using Network.API;
 
 namespace com.ultimate.pelmerex.tv
 {
@@ -34,6 +36,7 @@ namespace com.ultimate.pelmerex.tv
 		private Button _toggleFullscreenButton;
 		
 		private GameObject _lastSelectedObject;
+		private HTTPRequest _postLoginRequest;
 
 		private void Start()
 		{
@@ -58,6 +61,11 @@ namespace com.ultimate.pelmerex.tv
 		{
 			UpdateIntervalText();
 			_toggleFullscreenButton.gameObject.SetActive(AppManager.IsStandalone);
+		}
+
+		private void OnDisable()
+		{
+			Utils.AbortRequest(_postLoginRequest);
 		}
 
 		public void ShowPanel()
@@ -94,6 +102,18 @@ namespace com.ultimate.pelmerex.tv
 		public void SetLastSelectedObject(GameObject selectedObject)
 		{
 			_lastSelectedObject = selectedObject;
+		}
+
+		public void OnAccountInfoClick()
+		{
+			SetInteractable(false);
+			_postLoginRequest = PelmerexAPI.PostLogin(AuthUtils.GetLoginRequestBody(),
+				data => Singleton<MainNavigation>.Instance.OpenAccountInfoPanel(data.Data),
+				(code, message) =>
+				{
+					Utils.ShowMessage(message);
+					SetInteractable(true);
+				});
 		}
 
 		public void SwitchInterval()

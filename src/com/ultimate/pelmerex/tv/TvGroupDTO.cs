@@ -1,3 +1,4 @@
+using Controllers.Network;
 using Newtonsoft.Json;
 
 namespace com.ultimate.pelmerex.tv

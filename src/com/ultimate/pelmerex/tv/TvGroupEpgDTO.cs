@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Network.API.Dto.Response;
 using Newtonsoft.Json;
 
 namespace com.ultimate.pelmerex.tv

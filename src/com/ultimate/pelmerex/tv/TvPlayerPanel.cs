@@ -1,8 +1,4 @@
 using BestHTTP;
-using HUD;
-using Model;
-using Networking.PELMEREX.API.Data;
-using Networking.PELMEREX.API.ImageLoader;
 using RenderHeads.Media.AVProVideo;
 using Sirenix.OdinInspector;
 using System;

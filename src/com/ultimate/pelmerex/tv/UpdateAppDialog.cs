@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using BestHTTP;
+using Network.API.Dto.Response;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

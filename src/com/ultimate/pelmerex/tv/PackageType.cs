@@ -1,0 +1,8 @@
+namespace com.ultimate.pelmerex.tv
+{
+    public enum PackageType
+    {
+        EuroAirSubcription = 1,
+        SwissAir = 2
+    }
+}

@@ -1,0 +1,7 @@
+namespace com.ultimate.pelmerex.tv
+{
+    public enum PaymentGateway
+    {
+        Stripe = 1
+    }
+}
