@@ -51,7 +51,8 @@ namespace Host
             var phone = VField("PhoneField", t, "Phone", ValidationInputFieldType.Phone);
             var createButton = Shared.Themed(Btn("CreateButton", t, "Create account", null));
             Chain(newUsername, newPassword, email, phone, createButton);
-            Add<CreateAccountPanel>(create, dialogs);
+            Add<CreateAccountPanel>(create, ("_usernameInputField", newUsername), ("_passwordInputField", newPassword),
+                ("_emailInputField", email), ("_phoneInputField", phone), ("_createAccountButton", createButton), dialogs[0], dialogs[1]);
             Add<InputFieldArrowKeysHelper>(create);
 
             t = payment.transform;

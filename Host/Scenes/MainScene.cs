@@ -18,8 +18,6 @@ namespace Host
     {
         public const string Name = "MainScene";
 
-        private static readonly Color Dimmed = new Color(1f, 1f, 1f, 0.6f);
-
         public static void Build()
         {
             var canvas = Shared.Scene("MainCanvas");
@@ -92,7 +90,7 @@ namespace Host
             {
                 var button = Btn(name, t, label, onClick);
                 button.gameObject.AddComponent<SelectTrigger>().onSelect.AddListener(() => list.SetLastSelectedObject(button.gameObject));
-                Add<ButtonTextSelector>(button.gameObject, ("_text", button.GetComponentInChildren<Text>(true)), ("_deselectedColor", Dimmed));
+                Add<ButtonTextSelector>(button.gameObject, ("_text", button.GetComponentInChildren<Text>(true)), ("_deselectedColor", Shared.Dimmed));
                 button.gameObject.AddComponent<ColorSchemeElement>();
                 return button;
             }
@@ -118,7 +116,7 @@ namespace Host
             {
                 var button = Btn(name, t, label, onClick);
                 button.gameObject.AddComponent<SelectTrigger>().onSelect.AddListener(() => settings.SetLastSelectedObject(button.gameObject));
-                Add<SelectableImageColor>(button.gameObject, ("_image", Add<Image>(button.gameObject)), ("_deselectedColor", Dimmed));
+                Add<SelectableImageColor>(button.gameObject, ("_image", Add<Image>(button.gameObject)), ("_deselectedColor", Shared.Dimmed));
                 button.gameObject.AddComponent<ColorSchemeElement>();
                 return button;
             }
@@ -129,7 +127,7 @@ namespace Host
             var language = Parameter("LanguageButton", "Language", null);
             var toggle = Add<ToggleLanguageParam>(language.gameObject, ("CurrentLanguageText", Label("LanguageText", language.transform, "")));
             language.onClick.AddListener(toggle.ApplyNextLanguage);
-            var accountEntry = Parameter("AccountInfoButton", "Account info", null);
+            var accountEntry = Parameter("AccountInfoButton", "Account info", settings.OnAccountInfoClick);
             Chain(interval, fullscreen, language, accountEntry);
             Set(settings, "_selectOnEnable", interval.gameObject);
             Set(settings, "_textUpdateInterval", Label("UpdateIntervalText", interval.transform, ""));

@@ -20,8 +20,6 @@ namespace Host
         public const string GroupItem = "Prefabs/GroupItem";
         public const string RssFeedItem = "Prefabs/RssFeedItem";
 
-        private static readonly Color Deselected = new Color(1f, 1f, 1f, 0.7f);
-
         public static void Build()
         {
             var epg = Block("EpgItem");
@@ -93,7 +91,7 @@ namespace Host
             return new (string, object)[]
             {
                 (textField, Label(textName, t, "")), ("_logoImage", Add<RawImage>(Node("Logo", t))), ("_backgroundActive", background),
-                ("_textColorSelected", Color.black), ("_textColorDeselected", Deselected)
+                ("_textColorSelected", Color.black), ("_textColorDeselected", Shared.Dimmed)
             };
         }
 

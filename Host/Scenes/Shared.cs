@@ -12,6 +12,8 @@ namespace Host
     /// </summary>
     public static class Shared
     {
+        public static readonly Color Dimmed = new Color(1f, 1f, 1f, 0.6f);
+
         /// <summary>
         /// Camera, event system, the persistent system canvas (a later copy removes itself) and the
         /// scene's canvas with its input wrapper; all inactive until <see cref="Activate"/>.

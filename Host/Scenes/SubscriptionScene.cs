@@ -1,5 +1,4 @@
 using com.ultimate.pelmerex.tv;
-using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using static Host.SceneKit;

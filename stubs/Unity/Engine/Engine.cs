@@ -92,7 +92,6 @@ namespace UnityStandIn
             try
             {
                 Time.Advance();
-                while (_posted.TryDequeue(out var action)) Run(action);
                 UnityEngine.Input.BeginFrame();
                 InControl.InputManager.BeginFrame();
                 foreach (var b in Behaviours.ToArray())
@@ -101,6 +100,7 @@ namespace UnityStandIn
                         b._started = true;
                         Call(b, "Start");
                     }
+                while (_posted.TryDequeue(out var action)) Run(action);
                 Each("Update");
                 Mark++;
                 RunRoutines(false);
