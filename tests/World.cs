@@ -36,6 +36,9 @@ namespace Tests
             Engine.AppVersion = "1";
             Engine.Log = TextWriter.Synchronized(Log);
             Engine.Reset(DataFolder);
+            // What the splash scene's AppManager sets before a later scene is loaded directly.
+            AppInputWrapper.UpdateTouchSupported(handheld);
+            AppInputWrapper.AllowExitToHome = false;
             HTTPManager.Proxy = new HTTPProxy(new Uri(BaseUrl));
             Host.Start.Register();
             Player = new Player(TextReader.Null, Engine.Log);

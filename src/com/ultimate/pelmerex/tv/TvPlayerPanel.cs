@@ -314,7 +314,7 @@ namespace com.ultimate.pelmerex.tv
     {
       _channelList.Insert(position, channelModel);
 
-      if (position < _activeChannelPosition)
+      if (position <= _activeChannelPosition)
       {
         _activeChannelPosition++;
       }

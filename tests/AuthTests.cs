@@ -1,0 +1,78 @@
+using com.ultimate.pelmerex.tv;
+using Xunit;
+
+namespace Tests
+{
+    public class AuthTests
+    {
+        /// <summary>Each attempt ends where AirApiManager sends it: a scene, or a text on the sign-in screen.</summary>
+        [Theory]
+        [InlineData("", "", false, "Username or e-mail is required|Password is required")]
+        [InlineData("anna", "wrong", false, StringConstants.ERROR_INVALID_USERNAME_PASSWORD)]
+        [InlineData("david", "david123", true, StringConstants.ERROR_LOGOUT_SECOND_DEVICE)]
+        [InlineData("bruno", "bruno123", true, "SubscriptionScene")]
+        [InlineData("anna", "anna123", true, "MainScene")]
+        public void SignInEndsWhereTheChainSends(string user, string password, bool paid, string expected)
+        {
+            using var world = new World().Load("AuthScene");
+            world.Server.Paid = paid;
+            world.Run("select UsernameField", "type " + user, "select PasswordField", "type " + password, "click SignInButton");
+            var texts = expected.Split('|');
+            world.Until(() => world.Scene == expected || world.Player.Screen().Contains(texts[0]), 10, expected);
+            foreach (var text in texts)
+            {
+                Assert.True(world.Scene == text || world.Player.Screen().Contains(text), text);
+            }
+            if (world.Scene == "MainScene")
+            {
+                Assert.Equal("token-anna", AppPrefs.GetToken());
+            }
+        }
+
+        [Fact]
+        public void CreateAccountOpensPaymentSetup()
+        {
+            using var world = new World().Load("AuthScene");
+            world.Run("click RegisterButton", "select NewUsernameField", "type emma", "select NewPasswordField", "type emma123",
+                "select EmailField", "type emma@example.com", "select PhoneField", "type 0795556677", "click CreateButton");
+            Assert.Contains("CreditCardButton", world.UntilScreen("PaymentSetupTitle"));
+            Assert.Equal("emma", AppPrefs.GetUsername());
+            Assert.Equal("emma@example.com", AppPrefs.GetUserEmail());
+        }
+
+        [Fact]
+        public void RegisterOnTouchDeviceOpensRegisterPage()
+        {
+            using var world = new World(handheld: true).Load("AuthScene");
+            var screen = world.Run("click RegisterButton");
+            Assert.Contains("UniWebView.Load: https://iptv-provider.example/multimedia/iptv/", world.Log.ToString());
+            Assert.DoesNotContain("NewUsernameField", screen);
+        }
+
+        [Theory]
+        [InlineData("StartEurButton", PackageType.EuroAirSubcription, false, "Payment declined\n\nYour card was declined.")]
+        [InlineData("StartChfButton", PackageType.SwissAir, true, "HeaderText: \"Welcome!\"")]
+        public void CardChargeShowsDeclineOrWelcome(string button, PackageType plan, bool paid, string expected)
+        {
+            using var world = new World().SignedIn("bruno").Load("AuthScene");
+            world.Server.Paid = paid;
+            AuthNavigation.Instance.OpenPaymentSetupPanel();
+            world.Run("wait 0", "click CreditCardButton");
+            Assert.Contains("The receipt is sent to bruno@example.com", world.UntilScreen("StartChfButton"));
+            world.Run("select FirstNameField", "type Bruno", "select LastNameField", "type Meier", "click " + button);
+            world.UntilScreen(expected.Replace("\n", "\\n"));
+            Assert.Contains("billing_plan_id=" + (int) plan, world.Log.ToString());
+        }
+
+        [Fact]
+        public void WelcomeContinueSignsInAgain()
+        {
+            using var world = new World().SignedIn("anna").Load("AuthScene");
+            world.Server.Paid = true;
+            AuthNavigation.Instance.OpenWelcomePanel();
+            world.Run("wait 0", "click ContinueButton");
+            world.Until(() => world.Scene == "MainScene", 10, "MainScene");
+            Assert.Equal("", AppPrefs.GetUserEmail());
+        }
+    }
+}
