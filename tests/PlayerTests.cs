@@ -68,6 +68,7 @@ namespace Tests
             using var world = PlayerSteps.Watching(handheld: true);
             world.Run("click MenuButton", "click TvGuideButton", "click CloseCategoryButton", "click Channel");
             Assert.Equal("Info 24", world.LabelOf("ChannelNameText"));
+            world.UntilScreen("[media playing " + world.BaseUrl + "live/101.m3u8]");
 
             world.Run("click CastButton");
             world.UntilScreen("CastStatusText: \"Casting on Living Room TV.\"");
