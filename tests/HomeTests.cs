@@ -16,7 +16,6 @@ namespace Tests
         public void HomeLoadsDataPlaysActiveChannelAndOffersUpdate(string version, bool offered)
         {
             using var world = new World().SignedIn();
-            AppInputWrapper.UpdateTouchSupported(false);
             Engine.AppVersion = version;
             world.Load("MainScene").UntilScreen("[media playing");
             var db = DbHelper.GetInstance();

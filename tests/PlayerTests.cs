@@ -91,13 +91,11 @@ namespace Tests
     internal static class PlayerSteps
     {
         /// <summary>
-        /// The main scene with a stored account, once home plays the active channel. Touch support is
-        /// set as the splash scene's AppManager would have set it before.
+        /// The main scene with a stored account, once home plays the active channel.
         /// </summary>
         public static World Watching(bool handheld = false, string dataFile = null)
         {
             var world = new World(handheld, dataFile: dataFile).SignedIn();
-            AppInputWrapper.UpdateTouchSupported(handheld);
             world.Load("MainScene").UntilScreen("[media playing");
             return world;
         }

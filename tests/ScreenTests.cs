@@ -7,12 +7,10 @@ using static Tests.SettingsSteps;
 
 namespace Tests
 {
-    public class ScreenTests : IDisposable
+    public class ScreenTests
     {
         /// <summary>The main colour of src/Resources/PelmerexAirColorScheme.json.</summary>
         private static readonly Color Theme = new Color(0f, 0.6f, 1f);
-
-        public void Dispose() => AppInputWrapper.UpdateTouchSupported(false);
 
         /// <summary>Each kind of themed element takes the colour and keeps its own alpha.</summary>
         [Theory]
@@ -39,7 +37,6 @@ namespace Tests
         public void FooterButtonsTurnWhiteWhileCasting()
         {
             using var world = new World(handheld: true).SignedIn();
-            AppInputWrapper.UpdateTouchSupported(true); // as the splash scene's AppManager left it on a phone
             world.Load("MainScene").Home().Run("click MenuButton", "click TvGuideButton", "wait 0.1", "click AllGroups", "wait 0.1", "click Channel");
             var guideButton = Find<Image>("FooterTvGuideButton");
             Assert.Equal(Theme, guideButton.color);
