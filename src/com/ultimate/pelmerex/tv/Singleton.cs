@@ -7,7 +7,7 @@ namespace com.ultimate.pelmerex.tv
     /// </summary>
     public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
     {
-        private static T _instance;
+        protected static T _instance;
 
         public static T Instance
         {
