@@ -43,6 +43,10 @@ namespace Tests
                 (code, message, _) => mac = new PelmerexAirResponse { Message = message });
             world.Until(() => mac != null, 10, "wired MAC");
             Assert.Equal("00:1A:2B:3C:4D:01", mac.Message);
+
+            using var http = new System.Net.Http.HttpClient();
+            Assert.Equal(System.Net.HttpStatusCode.NotFound, http.GetAsync(world.BaseUrl + "no/such/route").Result.StatusCode);
+            Assert.Equal("image/png", http.GetAsync(world.BaseUrl + "media/sunrise.jpg").Result.Content.Headers.ContentType.MediaType);
         }
 
         /// <summary>A refused token and an unreachable server each reach the caller's error callback.</summary>

@@ -12,7 +12,8 @@ namespace Tests
             world.Run("key Return", "key RightArrow");
             var start = PlayerSteps.WindowStart();
             var from = PlayerSteps.Unix(start);
-            var programmes = world.Programmes(101, from, from + 7200);
+            // Two windows: when one programme fills the first, Right moves on to the next window.
+            var programmes = world.Programmes(101, from, from + 4 * 3600);
             Assert.Equal(("ALL", "Info 24"), (world.LabelOf("GroupNameText"), world.LabelOf("GuideChannelNameText")));
             Assert.Equal((string) programmes[0]["title"], world.LabelOf("ProgramNameText"));
             Assert.Equal(PlayerSteps.TimeLabel(start), world.LabelOf("Time0"));

@@ -45,6 +45,16 @@ namespace Tests
             world.Shows("GroupNameText: \"ALL\"");
         }
 
+        /// <summary>The player's send reaches only the remote's key codes, never the product check's callbacks.</summary>
+        [Fact]
+        public void SendCarriesOnlyRemoteKeyCodes()
+        {
+            using var world = new World().Load("AuthScene");
+            world.Run("send SignInPanel OnSuccessLogin", "send AuthCanvas OpenMainScene", "wait 0.2");
+            Assert.Equal("AuthScene", world.Scene);
+            Assert.Contains("bad command: send AuthCanvas OpenMainScene", world.Log.ToString());
+        }
+
         [Fact]
         public void KeyLogShowsThePressedKey()
         {

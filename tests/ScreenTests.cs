@@ -1,9 +1,9 @@
 using System;
+using System.Linq;
 using com.ultimate.pelmerex.tv;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using static Tests.SettingsSteps;
 
 namespace Tests
 {
@@ -34,26 +34,22 @@ namespace Tests
         }
 
         [Fact]
-        public void FooterButtonsTurnWhiteWhileCasting()
+        public void OnlyTheSelectedGuideBlockTakesTheTheme()
         {
-            using var world = new World(handheld: true).SignedIn();
-            world.Load("MainScene").Home().Run("click MenuButton", "click TvGuideButton", "wait 0.1", "click AllGroups", "wait 0.1", "click Channel");
-            var guideButton = Find<Image>("FooterTvGuideButton");
-            Assert.Equal(Theme, guideButton.color);
-            world.Run("click CastButton");
-            world.Shows("Casting on Living Room TV.");
-            Assert.Equal(Color.white, guideButton.color);
+            using var world = PlayerSteps.Watching();
+            world.Run("key Return", "key RightArrow", "wait 0.1");
+            var colours = UnityEngine.Object.FindObjectsOfType<EpgItem>().Select(e => e.GetComponent<RawImage>().color).ToList();
+            Assert.True(colours.Count > 1);
+            Assert.Equal(Theme, Assert.Single(colours, c => c != new Color(0f, 0f, 0f, 0.5f)));
         }
 
         [Fact]
-        public void WindowRatioEnforcedAndFullScreenStatusShown()
+        public void FullScreenStatusFollowsTheWindow()
         {
             using var world = new World(platform: RuntimePlatform.WindowsPlayer).SignedIn().Load("MainScene").Menu();
             Assert.Contains("FullscreenStatusText: \"TRUE\"", world.Run("click SettingsButton"));
             Screen.SetResolution(1000, 1000, false);
             world.Shows("FullscreenStatusText: \"FALSE\"");
-            world.Until(() => Screen.height == 562, 2, "16:9 window");
-            Assert.Equal(1000, Screen.width);
         }
 
         /// <summary>

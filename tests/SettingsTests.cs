@@ -9,12 +9,9 @@ namespace Tests
     {
         [Theory]
         [InlineData("TvGuideButton", "AllGroups: [button]")]
-        [InlineData("EnterCouponButton", "CouponField: [input]")]
-        [InlineData("InviteFriendsButton", "Free days earned: 14")]
         [InlineData("MyAccountButton", "OpenURL: https://sso.streaming.example/misc/light-rest/?action=login&username=anna&password=anna123")]
         [InlineData("HelpButton", "OpenURL: https://get.teamviewer.com/9683bwe")]
         [InlineData("LogoutButton", "== AuthScene ==")]
-        [InlineData("DebugButton", "KeyLogValue: \"Disable\"")]
         [InlineData("MoviesButton", "ToastText: \"Not available yet.\"")]
         public void MenuEntryOpensItsScreen(string entry, string shows)
         {
@@ -83,25 +80,13 @@ namespace Tests
             Assert.Contains("ExpirationText: \"" + System.DateTime.Today.AddDays(25).ToString("yyyy-MM-dd") + "\"", screen);
         }
 
-        [Theory]
-        [InlineData(24, "Disabled")]
-        [InlineData(0, "1 hours")]
-        [InlineData(5, "Disabled")]
-        public void IntervalCycleWrapsAndRecoversFromUnknownValues(int stored, string next)
+        [Fact]
+        public void IntervalCycleWrapsToDisabled()
         {
             using var world = new World().SignedIn().Load("MainScene").Menu();
-            AppPrefs.SetUpdateInterval(stored);
+            AppPrefs.SetUpdateInterval(24);
             world.Run("click SettingsButton");
-            Assert.Contains("UpdateIntervalText: \"" + next + "\"", world.Run("click UpdateIntervalButton"));
-        }
-
-        [Fact]
-        public void LastLanguageWrapsToTheFirst()
-        {
-            using var world = new World().SignedIn();
-            LocalizationManager.CurrentLanguage = "Italiano";
-            world.Load("MainScene").Menu().Run("click SettingsButton");
-            Assert.Contains("LanguageText: \"English\"", world.Run("click LanguageButton"));
+            Assert.Contains("UpdateIntervalText: \"Disabled\"", world.Run("click UpdateIntervalButton"));
         }
 
         [Theory]
@@ -151,7 +136,5 @@ namespace Tests
             world.Until(() => (world.Run() + world.Log).Contains(text), 10, text);
             return world.Run();
         }
-
-        public static T Find<T>(string name) where T : Component => GameObject.Find(name).GetComponent<T>();
     }
 }

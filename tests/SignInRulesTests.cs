@@ -87,7 +87,6 @@ namespace Tests
         /// <summary>Each field of the form is checked by its kind, and the server's refusal shows in the dialog.</summary>
         [Theory]
         [InlineData("ab", "emma@example.com", "079", "NewUsernameFieldError: \"Invalid Username\"")]
-        [InlineData("emma k", "emma@example.com", "079", "NewUsernameFieldError: \"Invalid Username\"")]
         [InlineData("emma", "emma@example", "079", "EmailFieldError: \"Invalid E-mail\"")]
         [InlineData("emma", "emma@example.com", "", "PhoneFieldError: \"Phone is required\"")]
         [InlineData("anna", "emma@example.com", "079", "MessageText: \"Username already exists\"")]

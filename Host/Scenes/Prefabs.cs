@@ -24,6 +24,7 @@ namespace Host
         {
             var epg = Block("EpgItem");
             var background = epg.AddComponent<RawImage>();
+            background.color = new Color(0f, 0f, 0f, 0.5f);
             var epgButton = epg.AddComponent<Button>();
             var epgItem = Add<EpgItem>(epg, ("_programNameText", Label("Title", epg.transform, "")), ("_button", epgButton),
                 ("_backgroundImage", background), ("_textColorSelected", Color.black), ("_textColorDeselected", Color.white),

@@ -43,7 +43,7 @@ namespace Backend
             _accounts = _data["accounts"].AsArray();
         }
 
-        public bool Paid { get; set; }
+        internal bool Paid { get; set; }
 
         public string Start()
         {
@@ -104,7 +104,11 @@ namespace Backend
                 case "/webtoprint/rss": return Rss(_data["media"].AsArray().Select(MediaItem));
             }
 
-            return path.EndsWith(".mp4") ? new Reply(200, "video/mp4", _mp4) : new Reply(200, "image/png", _png);
+            // Only the folders the data hands out files in: logos, posters, thumbnails and feed media, videos.
+            var folder = path.Substring(0, path.LastIndexOf('/') + 1);
+            if (path.EndsWith(".mp4") && (folder == "/media/" || folder == "/vod/")) return new Reply(200, "video/mp4", _mp4);
+            if (folder == "/logos/" || folder == "/posters/" || folder == "/media/") return new Reply(200, "image/png", _png);
+            return new Reply(404, "text/plain", Encoding.UTF8.GetBytes("Not found"));
         }
 
         #region IPTV API

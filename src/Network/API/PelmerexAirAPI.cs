@@ -6,6 +6,7 @@ using com.ultimate.pelmerex.tv;
 using Controllers.Network;
 using Network.API.Dto.Request;
 using UnityEngine;
+using Debug = com.ultimate.pelmerex.tv.Debug;
 
 namespace Network.API
 {

@@ -12,7 +12,6 @@ namespace UnityEngine
     public static class Resources
     {
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
-        public static Object Load(string path) => Load(path, typeof(Object));
 
         public static Object Load(string path, Type type)
         {
@@ -70,7 +69,6 @@ namespace UnityEngine
     {
         public TextAsset(string text) => this.text = text;
         public string text { get; }
-        public byte[] bytes => System.Text.Encoding.UTF8.GetBytes(text);
         public override string ToString() => text;
     }
 
@@ -101,8 +99,6 @@ namespace UnityEngine
             return true;
         }
 
-        public void Apply() { }
-        public byte[] EncodeToPNG() => _data ?? Array.Empty<byte>();
         public byte[] EncodeToJPG() => _data ?? Array.Empty<byte>();
 
         private static (int, int)? ImageSize(byte[] d)
@@ -142,7 +138,6 @@ namespace UnityEngine
     {
         public float alpha = 1f;
         public bool interactable = true;
-        public bool blocksRaycasts = true;
     }
 
     public class Animator : Behaviour
@@ -150,8 +145,6 @@ namespace UnityEngine
         private readonly Dictionary<string, object> _parameters = new Dictionary<string, object>();
 
         public void SetBool(string name, bool value) => _parameters[name] = value;
-        public bool GetBool(string name) => _parameters.TryGetValue(name, out var v) && v is true;
-        public void SetTrigger(string name) => _parameters[name] = true;
     }
 
     public static class RectTransformUtility

@@ -52,7 +52,7 @@ namespace UnityEngine
     {
         public static void print(object message) => Debug.Log(message);
 
-        public Coroutine StartCoroutine(IEnumerator routine) => Begin(routine, null);
+        public Coroutine StartCoroutine(IEnumerator routine) => Begin(routine);
         public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
 
         public Coroutine StartCoroutine(string methodName, object value)
@@ -63,17 +63,17 @@ namespace UnityEngine
                 Debug.LogError($"Coroutine '{methodName}' couldn't be started!");
                 return null;
             }
-            return Begin((IEnumerator)m.Invoke(this, m.GetParameters().Length == 1 ? new[] { value } : null), methodName);
+            return Begin((IEnumerator)m.Invoke(this, m.GetParameters().Length == 1 ? new[] { value } : null));
         }
 
-        private Coroutine Begin(IEnumerator routine, string methodName)
+        private Coroutine Begin(IEnumerator routine)
         {
             if (!_gameObject.Live)
             {
                 Debug.LogError($"Coroutine couldn't be started because the the game object '{name}' is inactive!");
                 return null;
             }
-            var c = new Coroutine(this, routine, methodName);
+            var c = new Coroutine(this, routine);
             Engine.Routines.Add(c);
             c.Step();
             return c;
@@ -81,7 +81,6 @@ namespace UnityEngine
 
         public void StopCoroutine(Coroutine routine) => routine?.Stop();
         public void StopCoroutine(IEnumerator routine) => Stop(c => c._root == routine);
-        public void StopCoroutine(string methodName) => Stop(c => c._methodName == methodName);
         public void StopAllCoroutines() => Stop(c => true);
 
         private void Stop(Func<Coroutine, bool> match)
@@ -97,10 +96,7 @@ namespace UnityEngine
                 Engine.Invokes.Add(new Engine.Invocation(this, methodName, Time.time + time, Time.frameCount));
         }
 
-        public void CancelInvoke() => Engine.Invokes.RemoveAll(i => i.Owner == this);
         public void CancelInvoke(string methodName) => Engine.Invokes.RemoveAll(i => i.Owner == this && i.Method == methodName);
-        public bool IsInvoking() => Engine.Invokes.Any(i => i.Owner == this);
-        public bool IsInvoking(string methodName) => Engine.Invokes.Any(i => i.Owner == this && i.Method == methodName);
     }
 
     public class YieldInstruction { }
@@ -117,18 +113,16 @@ namespace UnityEngine
     {
         internal readonly MonoBehaviour _owner;
         internal readonly IEnumerator _root;
-        internal readonly string _methodName;
         private readonly Stack<IEnumerator> _stack = new Stack<IEnumerator>();
         private object _wait;
         private int _frame, _mark;
         private float _until;
         internal bool _done;
 
-        internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             _owner = owner;
             _root = routine;
-            _methodName = methodName;
             _stack.Push(routine);
         }
 

@@ -259,7 +259,6 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name => UnityStandIn.Engine.SceneName;
-        public GameObject[] GetRootGameObjects() => UnityStandIn.Engine.SceneObjects().Where(g => !g._dontDestroy).ToArray();
     }
 
     public static class SceneManager

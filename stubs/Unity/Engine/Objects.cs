@@ -1,6 +1,5 @@
 // Stand-in for Unity's object model: Object (with Unity's null rule), GameObject, Component, Transform, RectTransform.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -10,8 +9,6 @@ namespace UnityEngine
 {
     public class Object
     {
-        private static int _nextId;
-        private readonly int _id = ++_nextId;
         private string _name = "";
         internal bool _destroyed;
 
@@ -21,7 +18,6 @@ namespace UnityEngine
             set => _name = value;
         }
 
-        public int GetInstanceID() => _id;
         public override string ToString() => name + " (" + GetType().FullName + ")";
         private static bool Dead(Object o) => (object)o == null || o._destroyed;
         public static bool operator ==(Object a, Object b) => Dead(a) || Dead(b) ? Dead(a) && Dead(b) : ReferenceEquals(a, b);
@@ -43,8 +39,6 @@ namespace UnityEngine
             var go = target as GameObject ?? (target as Component)?.gameObject;
             if (go) go.Root()._dontDestroy = true;
         }
-
-        public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null);
 
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays = false) where T : Object
         {
@@ -80,8 +74,6 @@ namespace UnityEngine
         public bool activeSelf => _activeSelf;
         public bool activeInHierarchy => _activeSelf && (transform._parent == null || transform._parent.gameObject.activeInHierarchy);
         internal bool Live => activeInHierarchy && !_dying && !Root()._asset;
-        public string tag { get; set; } = "Untagged";
-        public bool CompareTag(string t) => tag == t;
 
         internal GameObject Root()
         {
@@ -179,19 +171,14 @@ namespace UnityEngine
             set => _gameObject.name = value;
         }
 
-        public string tag => _gameObject.tag;
-        public bool CompareTag(string t) => _gameObject.CompareTag(t);
         public T GetComponent<T>() => _gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => _gameObject.GetComponent(type);
-        public T[] GetComponents<T>() => _gameObject.GetComponents<T>();
         public bool TryGetComponent<T>(out T component) => _gameObject.TryGetComponent(out component);
         public T GetComponentInParent<T>(bool includeInactive = false) => _gameObject.GetComponentInParent<T>(includeInactive);
         public T GetComponentInChildren<T>(bool includeInactive = false) => _gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => _gameObject.GetComponentsInChildren<T>(includeInactive);
-        public void SendMessage(string methodName, object value = null) => _gameObject.SendMessage(methodName, value);
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform _parent;
         internal readonly List<Transform> _children = new List<Transform>();
@@ -201,22 +188,11 @@ namespace UnityEngine
         public Vector3 localScale { get; set; } = Vector3.one;
         public int childCount => _children.Count;
         public Transform GetChild(int index) => _children[index];
-        public IEnumerator GetEnumerator() => _children.ToList().GetEnumerator();
 
         public Transform parent
         {
             get => _parent;
             set => SetParent(value);
-        }
-
-        public Transform root
-        {
-            get
-            {
-                var t = this;
-                while (t._parent != null) t = t._parent;
-                return t;
-            }
         }
 
         public void SetParent(Transform newParent) => SetParent(newParent, true);
@@ -236,29 +212,12 @@ namespace UnityEngine
         }
 
         public int GetSiblingIndex() => _parent == null ? 0 : _parent._children.IndexOf(this);
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
         public void SetSiblingIndex(int index)
         {
             if (_parent == null) return;
             _parent._children.Remove(this);
             _parent._children.Insert(Math.Clamp(index, 0, _parent._children.Count), this);
-        }
-
-        public Transform Find(string path)
-        {
-            var t = this;
-            foreach (var part in path.Split('/'))
-                if ((t = t._children.FirstOrDefault(c => c.name == part)) == null) return null;
-            return t;
-        }
-
-        public bool IsChildOf(Transform other)
-        {
-            for (var t = this; t != null; t = t._parent)
-                if (t == other) return true;
-            return false;
         }
     }
 

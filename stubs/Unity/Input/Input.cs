@@ -16,13 +16,11 @@ namespace UnityEngine
         public static string inputString { get; private set; } = "";
         public static Touch[] touches { get; private set; } = Array.Empty<Touch>();
         public static int touchCount => touches.Length;
-        public static bool anyKey => _held.Count > 0;
         public static bool anyKeyDown => _down.Count > 0 || inputString.Length > 0;
 
         public static bool GetKey(KeyCode key) => _held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => _down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => _up.Contains(key);
-        public static Touch GetTouch(int index) => touches[index];
 
         internal static void Press(KeyCode key)
         {

@@ -95,11 +95,12 @@ namespace UnityStandIn
                     case "tap":
                         Gesture(Vector2.zero);
                         break;
+                    // What the TV box's native side sends: a remote's key code to OnKeyDown, nothing else.
                     case "send":
+                        if (args.Length != 3 || args[1] != "OnKeyDown" || !int.TryParse(args[2], out _)) throw new FormatException("send NAME OnKeyDown CODE");
                         var receiver = GameObject.Find(args[0]);
                         if (receiver == null) _output.WriteLine("no object " + args[0]);
-                        else if (args.Length > 2) receiver.SendMessage(args[1], args[2]);
-                        else receiver.SendMessage(args[1]);
+                        else receiver.SendMessage(args[1], args[2]);
                         Frame();
                         break;
                     case "wait":

@@ -46,7 +46,6 @@ namespace BestHTTP
         private CancellationTokenSource _cancel;
         private CancellationTokenSource _limit;
 
-        public HTTPRequest(Uri uri) : this(uri, HTTPMethods.Get, null) { }
         public HTTPRequest(Uri uri, OnRequestFinishedDelegate callback) : this(uri, HTTPMethods.Get, callback) { }
 
         public HTTPRequest(Uri uri, HTTPMethods methodType, OnRequestFinishedDelegate callback)
@@ -62,7 +61,6 @@ namespace BestHTTP
         public byte[] RawData { get; set; }
         public TimeSpan ConnectTimeout { get; set; } = TimeSpan.FromSeconds(20);
         public TimeSpan Timeout { get; set; } = TimeSpan.FromSeconds(60);
-        public Exception Exception { get; private set; }
 
         public void SetHeader(string name, string value) => _headers[name] = value;
 
@@ -112,7 +110,6 @@ namespace BestHTTP
             limit.CancelAfter(Timeout);
             HTTPResponse response = null;
             var state = HTTPRequestStates.Finished;
-            Exception error = null;
             try
             {
                 using var reply = await Client.SendAsync(message, limit.Token);
@@ -121,7 +118,6 @@ namespace BestHTTP
             }
             catch (Exception e)
             {
-                error = e;
                 state = e.GetBaseException() is TimeoutException ? HTTPRequestStates.ConnectionTimedOut
                     : limit.IsCancellationRequested ? HTTPRequestStates.TimedOut : HTTPRequestStates.Error;
             }
@@ -134,7 +130,6 @@ namespace BestHTTP
             {
                 if (State == HTTPRequestStates.Aborted) return;
                 State = state;
-                Exception = error;
                 _callback?.Invoke(this, response);
             });
         }

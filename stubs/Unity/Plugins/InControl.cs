@@ -21,8 +21,6 @@ namespace InControl
         public float FirstRepeatDelay { get; set; } = 0.8f;
         public float RepeatDelay { get; set; } = 0.1f;
         public bool State { get; private set; }
-        public bool IsPressed => State;
-        public float Value => State ? 1f : 0f;
         public bool WasPressed { get; private set; }
         public bool WasReleased { get; private set; }
         public bool WasRepeated { get; private set; }

@@ -15,7 +15,7 @@ namespace UnityEngine.UI
 
     public struct ColorBlock
     {
-        public Color normalColor, highlightedColor, pressedColor, selectedColor, disabledColor;
+        public Color normalColor, highlightedColor, pressedColor;
     }
 
     public class Selectable : UIBehaviour, IMoveHandler
