@@ -29,15 +29,26 @@ namespace Tests
             }
         }
 
+        /// <summary>By the remote alone: one step an arrow, and each panel that opens has its first control selected.</summary>
         [Fact]
         public void CreateAccountOpensPaymentSetup()
         {
             using var world = new World().Load("AuthScene");
-            world.Run("click RegisterButton", "select NewUsernameField", "type emma", "select NewPasswordField", "type emma123",
-                "select EmailField", "type emma@example.com", "select PhoneField", "type 0795556677", "click CreateButton");
-            Assert.Contains("CreditCardButton", world.UntilScreen("PaymentSetupTitle"));
+            foreach (var next in new[] { "PasswordField", "SignInButton", "RegisterButton", "LanguageButton" })
+            {
+                world.Run("key DownArrow");
+                Assert.Equal(next, world.Selected);
+            }
+            world.Run("key UpArrow", "key Return");
+            Assert.Equal("NewUsernameField", world.Selected);
+            world.Run("type emma", "key DownArrow", "type emma123", "key DownArrow", "type emma@example.com", "key DownArrow",
+                "type 0795556677", "key DownArrow", "key Return");
+            world.UntilScreen("*CreditCardButton");
             Assert.Equal("emma", AppPrefs.GetUsername());
             Assert.Equal("emma@example.com", AppPrefs.GetUserEmail());
+            world.Run("key Return", "type Emma", "key DownArrow", "type Keller", "key DownArrow", "key Return");
+            world.UntilScreen("Payment declined");
+            Assert.Contains("action=mypos&login=emma&name_f=Emma&name_l=Keller", world.Log.ToString());
         }
 
         [Fact]
@@ -62,6 +73,7 @@ namespace Tests
             world.Run("select FirstNameField", "type Bruno", "select LastNameField", "type Meier", "click " + button);
             world.UntilScreen(expected.Replace("\n", "\\n"));
             Assert.Contains("billing_plan_id=" + (int) plan, world.Log.ToString());
+            Assert.Equal(paid ? "ContinueButton" : "MessageOkButton", world.Selected);
         }
 
         [Fact]

@@ -34,7 +34,7 @@ namespace Tests
 
             world.Run("key Menu");
             world.UntilScreen("Name: \"News\"");
-            world.Run("click GroupTile(Clone)");
+            world.Run("key RightArrow", "key Return");
             world.Until(() => !world.Run().Contains("AllGroups"), 5, "group dialog closed");
             Assert.Equal(("News", "Info 24"), (world.LabelOf("GroupNameText"), world.LabelOf("GuideChannelNameText")));
             Assert.DoesNotContain("Position: \"3\"", world.Run());

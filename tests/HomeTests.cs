@@ -28,7 +28,9 @@ namespace Tests
             if (offered)
             {
                 world.UntilScreen("UpdateTitle: \"Pelmerex TV\"");
-                world.Run("click UpdateCancelButton");
+                world.Run("key RightArrow");
+                Assert.Equal("UpdateCancelButton", world.Selected);
+                world.Run("key Return");
                 world.Until(() => world.LabelOf("UpdateTitle") == null, 5, "update prompt closed");
             }
             else

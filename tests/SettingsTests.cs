@@ -95,8 +95,16 @@ namespace Tests
         public void FullScreenEntryOnlyOnStandalone(RuntimePlatform platform, bool shown)
         {
             using var world = new World(platform: platform).SignedIn().Load("MainScene").Menu();
-            Assert.Equal(shown, world.Run("click SettingsButton", "wait 0.1").Contains("FullscreenButton"));
-            if (!shown) return;
+            Assert.Equal(shown, world.Run("key DownArrow", "key Return", "wait 0.1").Contains("FullscreenButton"));
+            Assert.Equal("UpdateIntervalButton", world.Selected);
+            world.Run("key DownArrow");
+            Assert.Equal(shown ? "FullscreenButton" : "LanguageButton", world.Selected);
+            if (!shown)
+            {
+                world.Run("key DownArrow");
+                Assert.Equal("AccountInfoButton", world.Selected);
+                return;
+            }
             world.Run("click FullscreenButton", "wait 0.1", "click FullscreenButton", "wait 0.1");
             Assert.True(Screen.fullScreen);
             Assert.Equal((1920, 1080), (Screen.width, Screen.height));

@@ -31,9 +31,10 @@ namespace Tests
         {
             using var world = new World().SignedIn("bruno").Load("SubscriptionScene");
             world.Server.Paid = paid;
-            world.Run("wait 0", "click RenewButton", "click RenewByCardButton", "select FirstNameField", "type Bruno",
-                "select LastNameField", "type Meier", "click StartSubscriptionButton");
+            world.Run("wait 0", "key Return", "key Return", "type Bruno", "key DownArrow", "type Meier", "key DownArrow", "key Return");
             world.UntilScreen(expected);
+            Assert.Contains("action=mypos&login=bruno&name_f=Bruno&name_l=Meier", world.Log.ToString());
+            Assert.Equal(paid ? "ContinueButton" : "MessageOkButton", world.Selected);
         }
     }
 }

@@ -92,6 +92,9 @@ namespace Tests
 
         public string Scene => SceneManager.GetActiveScene().name;
 
+        /// <summary>The name of the object the remote's keys act on now.</summary>
+        public string Selected => UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject?.name;
+
         public void Dispose()
         {
             Server.Dispose();

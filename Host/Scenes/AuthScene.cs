@@ -41,7 +41,8 @@ namespace Host
                 ("_appVersionText", Label("AppVersionText", t, "")), dialogs[0], dialogs[1]);
             language.onClick.AddListener(toggle.ApplyNextLanguage);
             language.onClick.AddListener(signInPanel.UpdateInputErrorLanguage);
-            Add<InputFieldArrowKeysHelper>(signIn);
+            ArrowKeysHelper(signIn, signInButton, register, language);
+            SelectOnOpen(signIn, username);
 
             t = create.transform;
             Shared.Themed(Label("CreateAccountTitle", t, "Create account"));
@@ -53,14 +54,17 @@ namespace Host
             Chain(newUsername, newPassword, email, phone, createButton);
             Add<CreateAccountPanel>(create, ("_usernameInputField", newUsername), ("_passwordInputField", newPassword),
                 ("_emailInputField", email), ("_phoneInputField", phone), ("_createAccountButton", createButton), dialogs[0], dialogs[1]);
-            Add<InputFieldArrowKeysHelper>(create);
+            ArrowKeysHelper(create, createButton);
+            SelectOnOpen(create, newUsername);
 
             t = payment.transform;
             Shared.Themed(Label("PaymentSetupTitle", t, "Payment"));
             var loadingIcon = Node("PaymentLoading", t, false);
             Label("PaymentLoadingText", loadingIcon.transform, "Please wait...");
             var terms = Add<TextMeshProUGUI>(Node("TermsText", t));
-            Add<PaymentSetupPanel>(payment, ("_creditCardButton", Btn("CreditCardButton", t, "Credit card", null)),
+            var cardButton = Btn("CreditCardButton", t, "Credit card", null);
+            SelectOnOpen(payment, cardButton);
+            Add<PaymentSetupPanel>(payment, ("_creditCardButton", cardButton),
                 ("_enterCouponButton", Btn("EnterCouponButton", t, "Enter a coupon", null)),
                 ("_itunesButton", Node("ItunesButton", t, false).AddComponent<UnityEngine.UI.Button>()), ("_termsText", terms),
                 ("_loadingIcon", loadingIcon), ("_couponDialog", coupon), dialogs[0]);
@@ -74,6 +78,8 @@ namespace Host
             var chf = Label("PlanChfText", t, "");
             var chfButton = Btn("StartChfButton", t, "Subscribe in CHF", null);
             Chain(firstName, lastName, eurButton, chfButton);
+            ArrowKeysHelper(card, eurButton, chfButton);
+            SelectOnOpen(card, firstName);
             Add<CreditCardSetupPanel>(card, ("_firstNameInputField", firstName), ("_lastNameInputField", lastName), ("_choiceText", choice),
                 ("_paymentPlanDescriptionEUR", eur), ("_paymentPlanDescriptionCHF", chf), ("_startSubscriptionButtonEUR", eurButton),
                 ("_startSubscriptionButtonCHF", chfButton), dialogs[0], dialogs[1]);
@@ -88,7 +94,6 @@ namespace Host
             Add<AuthNavigation>(canvas.gameObject, ("_signInPanel", signIn), ("_createAccountPanel", create), ("_paymentSetupPanel", payment),
                 ("_creditCardSetupPanel", card), ("_welcomePanel", welcome));
             Shared.Activate();
-            EventSystem.current.SetSelectedGameObject(username.gameObject);
         }
 
         /// <summary>
@@ -98,6 +103,7 @@ namespace Host
         {
             var t = panel.transform;
             var continueButton = Shared.Themed(Btn("ContinueButton", t, "Continue", null));
+            SelectOnOpen(panel, continueButton);
             return Add<T>(panel, ("_headerText", Label("HeaderText", t, "")),
                 ("_descriptionTextIOS", Label("DescriptionIOS", t, "Your subscription is active. Manage it in the App Store.")),
                 ("_descriptionTextAndroid", Label("DescriptionAndroid", t, "Your subscription is active. Press Continue to start watching.")),

@@ -128,7 +128,6 @@ namespace Host
             var toggle = Add<ToggleLanguageParam>(language.gameObject, ("CurrentLanguageText", Label("LanguageText", language.transform, "")));
             language.onClick.AddListener(toggle.ApplyNextLanguage);
             var accountEntry = Parameter("AccountInfoButton", "Account info", settings.OnAccountInfoClick);
-            Chain(interval, fullscreen, language, accountEntry);
             Set(settings, "_selectOnEnable", interval.gameObject);
             Set(settings, "_textUpdateInterval", Label("UpdateIntervalText", interval.transform, ""));
             Set(settings, "_fullscreenStatus", fullscreenText);

@@ -37,7 +37,7 @@ namespace Host
             t = renew.transform;
             Shared.Themed(Label("RenewTitle", t, "Renew subscription"));
             Label("RenewText", t, "Renew your monthly plan with your credit card.");
-            Btn("RenewByCardButton", t, "Pay by credit card", () => SubscriptionNavigation.Instance.OpenRenewSubscriptionUltimatePanel());
+            SelectOnOpen(renew, Btn("RenewByCardButton", t, "Pay by credit card", () => SubscriptionNavigation.Instance.OpenRenewSubscriptionUltimatePanel()));
             Add<RenewSubscriptionPanel>(renew, dialogs);
 
             t = ultimate.transform;
@@ -45,6 +45,8 @@ namespace Host
             var (firstName, lastName) = Shared.NameFields(t);
             var start = Shared.Themed(Btn("StartSubscriptionButton", t, "Start subscription", null));
             Chain(firstName, lastName, start);
+            ArrowKeysHelper(ultimate, start);
+            SelectOnOpen(ultimate, firstName);
             Add<RenewSubscriptionUltimatePanel>(ultimate, ("_firstNameInputField", firstName), ("_lastNameInputField", lastName),
                 ("_startSubscriptionButton", start), dialogs[0], dialogs[1]);
 

@@ -1,4 +1,5 @@
-// Stands in for UnityEngine.UI's selectables: Selectable with explicit navigation, Button, InputField (typed text while selected).
+// Stands in for UnityEngine.UI's selectables: Selectable with automatic or explicit navigation, Button, InputField (typed text while selected).
+using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityStandIn;
@@ -22,7 +23,7 @@ namespace UnityEngine.UI
     {
         public bool interactable = true;
         public ColorBlock colors;
-        public Navigation navigation;
+        public Navigation navigation = new Navigation { mode = Navigation.Mode.Automatic };
 
         // Unity's rule: a parent CanvasGroup that is not interactable disables the selectable.
         public bool IsInteractable()
@@ -36,12 +37,25 @@ namespace UnityEngine.UI
             return true;
         }
 
-        public Selectable FindSelectableOnUp() => Explicit(navigation.selectOnUp);
-        public Selectable FindSelectableOnDown() => Explicit(navigation.selectOnDown);
-        public Selectable FindSelectableOnLeft() => Explicit(navigation.selectOnLeft);
-        public Selectable FindSelectableOnRight() => Explicit(navigation.selectOnRight);
+        public Selectable FindSelectableOnUp() => Find(navigation.selectOnUp, -1);
+        public Selectable FindSelectableOnDown() => Find(navigation.selectOnDown, 1);
+        public Selectable FindSelectableOnLeft() => Find(navigation.selectOnLeft, -1);
+        public Selectable FindSelectableOnRight() => Find(navigation.selectOnRight, 1);
 
-        private Selectable Explicit(Selectable target) => navigation.mode == Navigation.Mode.Explicit ? target : null;
+        // Explicit: the scene's link. Automatic (Unity's default): the nearest active, interactable,
+        // navigable selectable that way; nothing is laid out here, so within the same parent, up and left
+        // are the one before it in scene order, down and right the one after.
+        private Selectable Find(Selectable target, int step)
+        {
+            if (navigation.mode == Navigation.Mode.Explicit) return target;
+            if (navigation.mode != Navigation.Mode.Automatic || transform.parent == null) return null;
+            var all = transform.parent.GetComponentsInChildren<Selectable>();
+            for (var i = Array.IndexOf(all, this) + step; i >= 0 && i < all.Length; i += step)
+            {
+                if (all[i].IsInteractable() && all[i].navigation.mode != Navigation.Mode.None) return all[i];
+            }
+            return null;
+        }
 
         public virtual void Select() => EventSystem.current.SetSelectedGameObject(gameObject);
 
