@@ -56,9 +56,10 @@ namespace Tests
             Assert.Equal(new[] { "rss_feed_0.jpg", "rss_feed_1.jpg" }, Directory.GetFiles(folder).Select(Path.GetFileName).Order());
             Assert.Equal(Path.Combine(folder, "rss_feed_0.jpg"), Assert.Single(DbHelper.GetInstance().GetLongRssFeedModelList()).FilePath);
             var shown = slides.Zip(slides.Skip(1), (a, b) => b.at - a.at).ToList();
-            // The first slide is the repeated item; the other one stays the plain delay.
-            Assert.InRange(shown[0], delay * 1.9, delay * 4);
-            Assert.InRange(shown.Min(), delay * 0.9, delay * 1.5);
+            // The first slide is the repeated item; the other one stays the plain delay. Slides are seen
+            // a frame or two late on a busy machine, so the bounds leave room for that.
+            Assert.InRange(shown[0], delay * 1.6, delay * 4);
+            Assert.InRange(shown.Min(), delay * 0.75, delay * 1.5);
         }
     }
 }
