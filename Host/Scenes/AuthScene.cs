@@ -1,7 +1,6 @@
 using com.ultimate.pelmerex.tv;
 using TMPro;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using static Host.SceneKit;
 
 namespace Host
