@@ -49,15 +49,36 @@ namespace Tests
             Assert.Equal("image/png", http.GetAsync(world.BaseUrl + "media/sunrise.jpg").Result.Content.Headers.ContentType.MediaType);
         }
 
-        /// <summary>A refused token and an unreachable server each reach the caller's error callback.</summary>
+        /// <summary>A refused token, an unreachable server and an error page each reach the caller's error callback.</summary>
         [Theory]
-        [InlineData(false, "401 Invalid token")]
-        [InlineData(true, "408 Server connection error")]
-        public void FailuresReachTheErrorCallback(bool serverDown, string expected)
+        [InlineData("token", "401 Invalid token")]
+        [InlineData("down", "408 Server connection error")]
+        [InlineData("page", "502 Bad Gateway")]
+        public void FailuresReachTheErrorCallback(string failure, string expected)
         {
             using var world = new World().SignedIn();
             AppPrefs.SetToken("expired-token");
-            if (serverDown) world.Server.Dispose();
+            if (failure == "down") world.Server.Dispose();
+            using var page = new System.Net.HttpListener();
+            if (failure == "page")
+            {
+                // A gateway in front of the server answers with an HTML error page.
+                var free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+                free.Start();
+                var port = ((System.Net.IPEndPoint) free.LocalEndpoint).Port;
+                free.Stop();
+                // Any host: the request keeps the original host in its Host header.
+                page.Prefixes.Add("http://*:" + port + "/");
+                page.Start();
+                page.BeginGetContext(result =>
+                {
+                    var response = page.EndGetContext(result).Response;
+                    response.StatusCode = 502;
+                    response.OutputStream.Write(System.Text.Encoding.UTF8.GetBytes("<html><body>Bad Gateway</body></html>"));
+                    response.Close();
+                }, null);
+                HTTPManager.Proxy = new HTTPProxy(new Uri("http://127.0.0.1:" + port + "/"));
+            }
             string error = null;
             PelmerexAPI.GetVodGenreList(_ => error = "success", (code, message) => error = (int) code + " " + message);
             world.Until(() => error != null, 10, "callback");

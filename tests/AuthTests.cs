@@ -41,11 +41,14 @@ namespace Tests
             }
             world.Run("key UpArrow", "key Return");
             Assert.Equal("NewUsernameField", world.Selected);
-            world.Run("type emma", "key DownArrow", "type emma123", "key DownArrow", "type emma@example.com", "key DownArrow",
+            world.Run("type emma", "key DownArrow", "type em&ma+1", "key DownArrow", "type emma+tv@example.com", "key DownArrow",
                 "type 0795556677", "key DownArrow", "key Return");
             world.UntilScreen("*CreditCardButton");
             Assert.Equal("emma", AppPrefs.GetUsername());
-            Assert.Equal("emma@example.com", AppPrefs.GetUserEmail());
+            Assert.Equal("emma+tv@example.com", AppPrefs.GetUserEmail());
+            using var http = new System.Net.Http.HttpClient();
+            Assert.Contains("\"emma\"", http.GetStringAsync(world.BaseUrl + "misc/light-rest?action=check_if_exists&username="
+                + System.Uri.EscapeDataString("emma+tv@example.com") + "&password=" + System.Uri.EscapeDataString("em&ma+1")).Result);
             world.Run("key Return", "type Emma", "key DownArrow", "type Keller", "key DownArrow", "key Return");
             world.UntilScreen("Payment declined");
             Assert.Contains("action=mypos&login=emma&name_f=Emma&name_l=Keller", world.Log.ToString());

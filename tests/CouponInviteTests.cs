@@ -46,13 +46,16 @@ namespace Tests
             Assert.DoesNotContain("InviteDaysText", world.Run("key Escape"));
         }
 
-        [Fact]
-        public void InviteDaysShowTheServersRefusal()
+        [Theory]
+        [InlineData(false, "Invalid username or password")]
+        [InlineData(true, "Server connection error")]
+        public void InviteDaysShowTheServersRefusal(bool serverDown, string message)
         {
             using var world = new World().SignedIn().Load("MainScene").Menu();
             com.ultimate.pelmerex.tv.AppPrefs.SetPassword("wrong");
+            if (serverDown) world.Server.Dispose();
             world.Run("click InviteFriendsButton");
-            world.Shows("InviteDaysText: \"Invalid username or password\"");
+            world.Shows("InviteDaysText: \"" + message + "\"");
         }
     }
 }

@@ -60,6 +60,15 @@ namespace Tests
             // a frame or two late on a busy machine, so the bounds leave room for that.
             Assert.InRange(shown[0], delay * 1.6, delay * 4);
             Assert.InRange(shown.Min(), delay * 0.75, delay * 1.5);
+
+            // A reload that cannot reach the feed keeps the saved media and the slideshow.
+            world.Server.Dispose();
+            AppPrefs.SetUpdateRssFeed(true);
+            var panel = Object.FindObjectOfType<MediaRssFeedPanel>().gameObject;
+            panel.SetActive(false);
+            panel.SetActive(true);
+            Assert.Equal(2, Directory.GetFiles(folder).Length);
+            Assert.NotEmpty(Object.FindObjectsOfType<RssFeedItem>());
         }
     }
 }

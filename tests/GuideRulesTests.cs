@@ -51,6 +51,20 @@ namespace Tests
         }
 
         /// <summary>
+        /// An active channel missing from the list falls back to the first one.
+        /// </summary>
+        [Fact]
+        public void GuideSelectsTheFirstChannelForAnUnknownActiveId()
+        {
+            using var world = PlayerSteps.Watching();
+            ChannelPrefs.SetActiveChannelId(999);
+            world.Run("key Return", "key RightArrow");
+            Assert.Equal("Info 24", world.LabelOf("GuideChannelNameText"));
+            Assert.Equal(101, ChannelPrefs.GetActiveChannelId());
+            Assert.NotEmpty(world.LabelOf("ProgramNameText"));
+        }
+
+        /// <summary>
         /// On a row without programmes each key moves the window; it stops where the guide data ends.
         /// </summary>
         [Theory]

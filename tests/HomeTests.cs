@@ -8,12 +8,14 @@ namespace Tests
     public class HomeTests
     {
         /// <summary>
-        /// The catalogue lists this app at version 1: a running version 0 is offered the update.
+        /// The catalogue lists this app at version 1: a running version 0 is offered the update. The
+        /// key that closes the prompt does not reach the home screen behind it.
         /// </summary>
         [Theory]
-        [InlineData("0", true)]
-        [InlineData("1", false)]
-        public void HomeLoadsDataPlaysActiveChannelAndOffersUpdate(string version, bool offered)
+        [InlineData("0", "UpdateCancelButton")]
+        [InlineData("0", "UpdateButton")]
+        [InlineData("1", null)]
+        public void HomeLoadsDataPlaysActiveChannelAndOffersUpdate(string version, string button)
         {
             using var world = new World().SignedIn();
             Engine.AppVersion = version;
@@ -25,13 +27,14 @@ namespace Tests
             Assert.Equal(101, ChannelPrefs.GetActiveChannelId());
             Assert.Contains("MediaPlayer: [media playing " + world.BaseUrl + "live/101.m3u8]", world.Run());
 
-            if (offered)
+            if (button != null)
             {
                 world.UntilScreen("UpdateTitle: \"Pelmerex TV\"");
-                world.Run("key RightArrow");
-                Assert.Equal("UpdateCancelButton", world.Selected);
+                if (button == "UpdateCancelButton") world.Run("key RightArrow");
+                Assert.Equal(button, world.Selected);
                 world.Run("key Return");
                 world.Until(() => world.LabelOf("UpdateTitle") == null, 5, "update prompt closed");
+                Assert.Null(world.LabelOf("ChannelNameText"));
             }
             else
             {

@@ -45,6 +45,9 @@ namespace Tests
             using var world = PlayerSteps.Watching();
             world.Run("key Return", "key LeftArrow", "key DownArrow");
             Assert.Equal("News", world.LabelOf("GroupName"));
+            var logo = UnityEngine.Object.FindObjectsOfType<ChannelItem>().First(i => i.ChannelModel.Id == 101).GetComponentInChildren<RawImage>();
+            world.Until(() => logo.texture != null, 10, "channel logo");
+            var downloaded = logo.texture;
 
             world.Run("hold Return 1.1");
             var db = DbHelper.GetInstance();
@@ -60,6 +63,8 @@ namespace Tests
             Assert.Null(world.LabelOf("GroupName"));
             Assert.Equal("Sport One", world.LabelOf("ChannelNameText"));
             world.UntilScreen("[media playing " + world.BaseUrl + "live/201.m3u8]");
+            // The row was reused for other channels; the logo it had downloaded is freed.
+            Assert.True(downloaded == null);
         }
 
         [Fact]

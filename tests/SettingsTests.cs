@@ -57,7 +57,7 @@ namespace Tests
             AppPrefs.SetMacmobileTwoAuthorized(true);
             world.Run("click LogoutButton");
             world.Shows(shows);
-            Assert.Contains("action=set_macmobile2&username=carla&password=" + password + "&mac=01:02:03:04:05:06", world.Log.ToString());
+            Assert.Contains("action=set_macmobile2&username=carla&password=***&mac=01:02:03:04:05:06", world.Log.ToString());
             Assert.Equal(password == "wrong" ? "token-carla" : "-1", AppPrefs.GetToken());
         }
 

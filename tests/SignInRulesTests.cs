@@ -18,6 +18,7 @@ namespace Tests
         [InlineData("david@example.com", "0B:0B:0B:0B:0B:01", false)]
         [InlineData("david", "0B:0B:0B:0B:0B:02", true)]
         [InlineData("carla", null, true)]
+        [InlineData("anna", null, false)]
         public void DeviceSlotsDecideTheLogin(string login, string mac, bool slotTwo)
         {
             using var world = new World().Load("AuthScene");
@@ -53,9 +54,10 @@ namespace Tests
             Assert.DoesNotContain("LoadingText", world.UntilScreen("MessageText: \"Server connection error\""));
         }
 
-        /// <summary>The splash signs in with the stored account; a refusal or an error forgets it.</summary>
+        /// <summary>The splash signs in with the stored account; a refusal or an error forgets it. The log masks the password.</summary>
         [Theory]
         [InlineData("anna", "anna123", "MainScene")]
+        [InlineData("erik", "er&ik+1", "MainScene")]
         [InlineData("anna", "wrong", "AuthScene")]
         [InlineData("david", "david123", "AuthScene")]
         public void SplashForgetsAccountOnFailure(string user, string password, string scene)
@@ -66,6 +68,7 @@ namespace Tests
             world.Load("SplashScene");
             world.Until(() => world.Scene == scene, 10, scene);
             Assert.Equal(scene == "MainScene", AuthUtils.IsTokenExist());
+            Assert.DoesNotContain("password=" + password, world.Log.ToString());
         }
 
         /// <summary>Logout resets slot two only after a slot-two login, and keeps the account when that fails.</summary>

@@ -87,7 +87,7 @@ namespace Network.API
         {
             var subsystem = AppPrefs.GetSubsystem();
             var token = AppPrefs.GetToken();
-            var uri = new Uri(string.Format("{0}?token={1}&subsystem={2}&keyword={3}", PelmerexConstants.GET_VOD_SEARCH, token, subsystem, value));
+            var uri = new Uri(string.Format("{0}?token={1}&subsystem={2}&keyword={3}", PelmerexConstants.GET_VOD_SEARCH, token, subsystem, Uri.EscapeDataString(value)));
             return SendGetRequest(uri, onSuccess, onError);
         }
 
@@ -119,8 +119,8 @@ namespace Network.API
         }
         public static HTTPRequest GetInviteFriendDays(PelmerexApiSuccess<InviteFriendDaysResponse> onSuccess, PelmerexApiError onError)
         {
-            var username = AppPrefs.GetUsername();
-            var password = AppPrefs.GetPassword();
+            var username = Uri.EscapeDataString(AppPrefs.GetUsername());
+            var password = Uri.EscapeDataString(AppPrefs.GetPassword());
             var uri = new Uri("https://sso.tvportal.example/inviteair/ajax/days?username=" + username + "&password=" + password);
             return new HTTPRequest(uri, (request, response) =>
             {
@@ -140,14 +140,18 @@ namespace Network.API
                 {
                     onError((HttpStatusCode)response.StatusCode, response.Message);
                 }
+                else if (request.State != HTTPRequestStates.Aborted)
+                {
+                    onError(HttpStatusCode.RequestTimeout, "Server connection error");
+                }
             }).Send();
         }
         
         public static HTTPRequest GetInviteFriend(string email, PelmerexApiSuccess<InviteFriendResponse> onSuccess, PelmerexApiError onError)
         {
-            var username = AppPrefs.GetUsername();
-            var password = AppPrefs.GetPassword();
-            var uri = new Uri($"https://sso.tvportal.example/inviteair/ajax?email={email}&username={username}&password={password}");
+            var username = Uri.EscapeDataString(AppPrefs.GetUsername());
+            var password = Uri.EscapeDataString(AppPrefs.GetPassword());
+            var uri = new Uri($"https://sso.tvportal.example/inviteair/ajax?email={Uri.EscapeDataString(email)}&username={username}&password={password}");
             return new HTTPRequest(uri, (request, response) =>
             {
                 if (response != null && response.IsSuccess)
@@ -165,6 +169,10 @@ namespace Network.API
                 else if (response != null)
                 {
                     onError((HttpStatusCode)response.StatusCode, response.Message);
+                }
+                else if (request.State != HTTPRequestStates.Aborted)
+                {
+                    onError(HttpStatusCode.RequestTimeout, "Server connection error");
                 }
             }).Send();
         }
@@ -231,8 +239,18 @@ namespace Network.API
                 return;
             }
 
-            var pelmerexResponse = JsonSerializable<PelmerexResponse<T>>.fromJson(response.DataAsText);
-            if (response.IsSuccess)
+            // An error page or an empty body is no envelope; it takes the error path with the
+            // response's own status and message.
+            PelmerexResponse<T> pelmerexResponse = null;
+            try
+            {
+                pelmerexResponse = JsonSerializable<PelmerexResponse<T>>.fromJson(response.DataAsText);
+            }
+            catch (JsonException)
+            {
+            }
+
+            if (response.IsSuccess && pelmerexResponse != null)
             {
                 if (pelmerexResponse.Code == 200)
                     onSuccess(pelmerexResponse.Response);
@@ -241,7 +259,7 @@ namespace Network.API
             }
             else
             {
-                var errorMsg = string.IsNullOrEmpty(pelmerexResponse.Message)
+                var errorMsg = string.IsNullOrEmpty(pelmerexResponse?.Message)
                     ? response.Message
                     : pelmerexResponse.Message;
 

@@ -16,43 +16,43 @@ namespace Network.API
         public static HTTPRequest CheckIfUserExists(string username, string password, 
             PelmerexApiSuccess onSuccess, PelmerexApiError onError)
         {
-            var uri = new Uri(string.Format("{0}&username={1}&password={2}&api_key={3}", "https://sso.tvportal.example/misc/light-rest?action=check_if_exists", username, password, "YOUR_API_KEY"));
+            var uri = new Uri(string.Format("{0}&username={1}&password={2}&api_key={3}", "https://sso.tvportal.example/misc/light-rest?action=check_if_exists", Uri.EscapeDataString(username), Uri.EscapeDataString(password), "YOUR_API_KEY"));
             return SendGetRequest(uri, onSuccess, onError);
         }
 
         public static HTTPRequest GetProducts(string username, string password, PelmerexApiSuccess onSuccess, PelmerexApiError onError)
         {
-            var uri = new Uri(string.Format("{0}&username={1}&password={2}&api_key={3}", "https://sso.tvportal.example/misc/light-rest?action=get_products", username, password, "YOUR_API_KEY"));
+            var uri = new Uri(string.Format("{0}&username={1}&password={2}&api_key={3}", "https://sso.tvportal.example/misc/light-rest?action=get_products", Uri.EscapeDataString(username), Uri.EscapeDataString(password), "YOUR_API_KEY"));
             return SendGetRequest(uri, onSuccess, onError);
         }
 
         public static HTTPRequest GetMacWired(string username, string password, PelmerexApiSuccess onSuccess, PelmerexApiError onError)
         {
-            var uri = new Uri(string.Format("{0}&username={1}&password={2}&api_key={3}", "https://sso.tvportal.example/misc/light-rest?action=get_macwired", username, password, "YOUR_API_KEY"));
+            var uri = new Uri(string.Format("{0}&username={1}&password={2}&api_key={3}", "https://sso.tvportal.example/misc/light-rest?action=get_macwired", Uri.EscapeDataString(username), Uri.EscapeDataString(password), "YOUR_API_KEY"));
             return SendGetRequest(uri, onSuccess, onError); ;
         }
         
         public static HTTPRequest GetMacmobileOne(string username, string password, PelmerexApiSuccess onSuccess, PelmerexApiError onError)
         {
-            var uri = new Uri(string.Format("{0}&username={1}&password={2}&api_key={3}", "https://sso.tvportal.example/misc/light-rest?action=get_macmobile1", username, password, "YOUR_API_KEY"));
+            var uri = new Uri(string.Format("{0}&username={1}&password={2}&api_key={3}", "https://sso.tvportal.example/misc/light-rest?action=get_macmobile1", Uri.EscapeDataString(username), Uri.EscapeDataString(password), "YOUR_API_KEY"));
             return SendGetRequest(uri, onSuccess, onError);
         }
 
         public static HTTPRequest GetMacmobileTwo(string username, string password, PelmerexApiSuccess onSuccess, PelmerexApiError onError)
         {
-            var uri = new Uri(string.Format("{0}&username={1}&password={2}&api_key={3}", "https://sso.tvportal.example/misc/light-rest?action=get_macmobile2", username, password, "YOUR_API_KEY"));
+            var uri = new Uri(string.Format("{0}&username={1}&password={2}&api_key={3}", "https://sso.tvportal.example/misc/light-rest?action=get_macmobile2", Uri.EscapeDataString(username), Uri.EscapeDataString(password), "YOUR_API_KEY"));
             return SendGetRequest(uri, onSuccess, onError);
         }
 
         public static HTTPRequest SetMacmobileOne(string username, string password, string mac, PelmerexApiSuccess onSuccess, PelmerexApiError onError)
         {
-            var uri = new Uri(string.Format("{0}&username={1}&password={2}&mac={3}&api_key={4}", "https://sso.tvportal.example/misc/light-rest?action=set_macmobile1", username, password, mac, "YOUR_API_KEY"));
+            var uri = new Uri(string.Format("{0}&username={1}&password={2}&mac={3}&api_key={4}", "https://sso.tvportal.example/misc/light-rest?action=set_macmobile1", Uri.EscapeDataString(username), Uri.EscapeDataString(password), mac, "YOUR_API_KEY"));
             return SendGetRequest(uri, onSuccess, onError);
         }
 
         public static HTTPRequest SetMacmobileTwo(string username, string password, string mac, PelmerexApiSuccess onSuccess, PelmerexApiError onError)
         {
-            var uri = new Uri(string.Format("{0}&username={1}&password={2}&mac={3}&api_key={4}", "https://sso.tvportal.example/misc/light-rest?action=set_macmobile2", username, password, mac, "YOUR_API_KEY"));
+            var uri = new Uri(string.Format("{0}&username={1}&password={2}&mac={3}&api_key={4}", "https://sso.tvportal.example/misc/light-rest?action=set_macmobile2", Uri.EscapeDataString(username), Uri.EscapeDataString(password), mac, "YOUR_API_KEY"));
             return SendGetRequest(uri, onSuccess, onError);
         }
 
@@ -60,10 +60,10 @@ namespace Network.API
         {
             var uri = new Uri(string.Format("{0}&username={1}&password={2}&email={3}&phone={4}&country=CH&api_key={5}", 
                 "https://sso.tvportal.example/misc/light-rest?action=add_user",
-                user.Username,
-                user.Password,
-                user.Email,
-                user.Phone,
+                Uri.EscapeDataString(user.Username),
+                Uri.EscapeDataString(user.Password),
+                Uri.EscapeDataString(user.Email),
+                Uri.EscapeDataString(user.Phone),
                 "YOUR_API_KEY"));
             return SendGetRequest(uri, onSuccess, onError);
         }
@@ -142,7 +142,7 @@ namespace Network.API
                     HandleResponse(response, onSuccess, onError, args);
                 });
 
-            request.SetHeader("Content-Type", "application/json");
+            request.SetHeader("Content-Type", "application/x-www-form-urlencoded");
             foreach (var field in fields)
             {
                 request.AddField(field.Key, field.Value);

@@ -145,7 +145,7 @@ namespace com.ultimate.pelmerex.tv
         }
 
         /// <summary>
-        /// After claiming slot one, PostLogin gets true, the same flag as a slot-two login.
+        /// After claiming slot one, PostLogin gets false, the same flag as a slot-one login.
         /// </summary>
         private void SetMacmobileOne()
         {
@@ -156,7 +156,7 @@ namespace com.ultimate.pelmerex.tv
                         var isSuccess = Convert.ToBoolean(data.Status);
                         if (isSuccess)
                         {
-                            PostLogin(true);
+                            PostLogin(false);
                         }
                         else
                         {

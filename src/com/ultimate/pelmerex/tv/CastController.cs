@@ -103,8 +103,11 @@ namespace com.ultimate.pelmerex.tv
         private void HandleConnection(bool connected)
         {
             IsConnected = connected;
-            // Streams on disconnect as well as on connect.
-            StreamCurrentChannel();
+            // Streams only on connect.
+            if (connected)
+            {
+                StreamCurrentChannel();
+            }
 
             castBlockingPanel.SetActive(connected);
             tvPlayerPanel.UpdateFooter();

@@ -33,8 +33,8 @@ namespace com.ultimate.pelmerex.tv
         {
             _isStarted = true;
 
-            // A group set after Start gets its name only here, but OnEnable still loads its logo,
-            // which uses GroupModel without a null check.
+            // A group set after Start gets its name only here; OnEnable loads its logo once a group
+            // is set.
             if (GroupModel == null) return;
 
             _groupName.text = GroupModel.Name;
@@ -44,7 +44,7 @@ namespace com.ultimate.pelmerex.tv
 
         private void OnEnable()
         {
-            if (_isStarted)
+            if (_isStarted && GroupModel != null)
             {
                 LoadLogo();
             }
@@ -56,7 +56,7 @@ namespace com.ultimate.pelmerex.tv
 
             // The favourites logo is a shared Resources texture, so it is not destroyed;
             // downloaded logos are destroyed to free memory.
-            if (this.GroupModel.Id != AppConstants.FAVORITES_GROUP_ID)
+            if (this.GroupModel != null && this.GroupModel.Id != AppConstants.FAVORITES_GROUP_ID)
             {
                 Destroy(_logoImage.texture);
             }

@@ -83,8 +83,9 @@ namespace com.ultimate.pelmerex.tv
 
             this.ChannelModel = channelModel;
             _positionText.text = ChannelModel.Position.ToString();
-            // Clearing the texture makes the row show no logo, rather than the old channel's,
-            // until the new one arrives.
+            // Destroying and clearing the texture makes the row show no logo, rather than the old
+            // channel's, until the new one arrives.
+            Destroy(_logoImage.texture);
             _logoImage.texture = null;
 
             LoadLogo();

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 
 namespace com.ultimate.pelmerex.tv
 {
@@ -9,9 +10,12 @@ namespace com.ultimate.pelmerex.tv
     /// </summary>
     public class Debug : UnityEngine.Debug
     {
+        /// <summary>
+        /// The password in the query is masked.
+        /// </summary>
         public static void LogGetRequest(string tag, Uri uri)
         {
-            Log($"[{tag}] GET {uri}");
+            Log($"[{tag}] GET " + Regex.Replace(uri.ToString(), "(password=)[^&]*", "$1***"));
         }
 
         public static void LogPostRequest(string tag, Uri uri, string body)

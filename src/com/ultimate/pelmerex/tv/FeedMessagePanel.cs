@@ -138,6 +138,9 @@ namespace com.ultimate.pelmerex.tv
 
         private IEnumerator SlideDownCourutine()
         {
+            // With no headlines the panel stays at rest.
+            if (_activeMessagePosition >= _feedMessageList.Count) yield break;
+
             _feedMessageText.text = _feedMessageList[_activeMessagePosition];
             
             // Slides from the resting Y captured in Awake down to 0 at speed × 10 units per

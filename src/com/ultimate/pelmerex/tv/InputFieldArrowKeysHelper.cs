@@ -20,6 +20,12 @@ namespace com.ultimate.pelmerex.tv
                 return;
             }
 
+            // Nothing to move from when no Selectable is selected.
+            if (_system.currentSelectedGameObject == null || _system.currentSelectedGameObject.GetComponent<Selectable>() == null)
+            {
+                return;
+            }
+
             if (AppInputWrapper.Instance.DownArrow)
             {
                 var next = _system.currentSelectedGameObject.GetComponent<Selectable>().FindSelectableOnDown();

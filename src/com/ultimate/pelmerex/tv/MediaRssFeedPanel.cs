@@ -93,14 +93,20 @@ namespace com.ultimate.pelmerex.tv
 
         private void LoadRssFeedMediaUrls()
         {
-            ClearData();
-            
             var xmlDocument = new XmlDocument();
             var readerSettings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Ignore };
-            using (var reader = XmlReader.Create(AppPrefs.GetRssFeedUrl(), readerSettings))
-                xmlDocument.Load(reader);
-            // The flag is cleared only after the document loads. If loading throws, the flag stays
-            // set and the next enable tries again.
+            try
+            {
+                using (var reader = XmlReader.Create(AppPrefs.GetRssFeedUrl(), readerSettings))
+                    xmlDocument.Load(reader);
+            }
+            catch (System.Exception)
+            {
+                // The cached media stay. The flag stays set, so the next enable tries again.
+                return;
+            }
+            ClearData();
+            // The flag is cleared only after the document loads.
             AppPrefs.SetUpdateRssFeed(false);
             var nodeList = xmlDocument.SelectNodes("rss/channel/item");
             if (nodeList == null) return;

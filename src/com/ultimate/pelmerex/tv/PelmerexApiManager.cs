@@ -214,9 +214,10 @@ namespace com.ultimate.pelmerex.tv
                         OnError(code, message);
                         CloseLoadingDialog();
                     });
-                // Guide data for all channels is large, so the connect timeout is raised to two
-                // minutes.
+                // Guide data for all channels is large, so the connect and total timeouts are raised
+                // to two minutes.
                 _loadEpgRequest.ConnectTimeout = TimeSpan.FromMinutes(2);
+                _loadEpgRequest.Timeout = TimeSpan.FromMinutes(2);
             }
         }
 

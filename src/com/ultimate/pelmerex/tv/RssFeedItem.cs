@@ -87,7 +87,10 @@ namespace com.ultimate.pelmerex.tv
         private void OnDestroy()
         {
             if (_isVideoFile)
+            {
                 _mediaPlayer.CloseMedia();
+                _mediaPlayer.Events.RemoveListener(MediaPlayerEventCallback);
+            }
             else
                 Destroy(_image.texture);
         }

@@ -65,7 +65,8 @@ namespace com.ultimate.pelmerex.tv {
                     _startPos = touch.position;
                     break;
                 case TouchPhase.Ended:
-                    HandleSwipe(touch);
+                    if (_isSwipeBegan)
+                        HandleSwipe(touch);
                     break;
             }
         }

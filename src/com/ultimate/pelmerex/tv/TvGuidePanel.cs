@@ -356,6 +356,11 @@ namespace com.ultimate.pelmerex.tv
 
             LoadChannelsByChannelId();
             SelectChannelById(activeChannelId);
+            // An active id missing from the list falls back to the first channel.
+            if (_channelModelList.Count != 0 && !_channelModelList.Exists(channel => channel.Id == activeChannelId))
+            {
+                SetActiveChannelAtPosition(0);
+            }
             UpdateChannelEpgs();
         }
 
@@ -561,8 +566,11 @@ namespace com.ultimate.pelmerex.tv
             }
 
             // The nearest programme in the new window is selected so horizontal moves can carry on
-            // from it.
-            _lastSelectedChannelItem.SelectNearEpgItem();
+            // from it; with no channels there is no row.
+            if (_lastSelectedChannelItem != null)
+            {
+                _lastSelectedChannelItem.SelectNearEpgItem();
+            }
         }
 
         private bool FindCellPositionForChannel(int channelPosition)

@@ -543,8 +543,9 @@ namespace com.ultimate.pelmerex.tv
 
     private void OpenChannelListMenu()
     {
-      // The same enumerator is reused, so after its first run it finishes at once and the
-      // one-second guard against closing the menu only applies on the first open.
+      // A new enumerator is needed each time, so the one-second guard against closing the menu
+      // applies on every open.
+      _openChannelsListDelay = OpenChannelsListDelay();
       StartCoroutine(_openChannelsListDelay);
 
       _tvPlayerChannelList.OpenChannelList();

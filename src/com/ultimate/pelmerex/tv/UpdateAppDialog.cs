@@ -60,11 +60,11 @@ namespace com.ultimate.pelmerex.tv
         }
 
         /// <summary>
-        /// Closes immediately, unlike Cancel, which waits 0.1 s.
+        /// Closes after 0.1 s, as Cancel does.
         /// </summary>
         public void OnUpdateClick()
         {
-            gameObject.SetActive(false);
+            Invoke(nameof(CloseDialog), 0.1f);
         }
 
         public void OnCancelClick()
