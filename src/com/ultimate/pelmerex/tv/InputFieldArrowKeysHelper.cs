@@ -20,22 +20,24 @@ namespace com.ultimate.pelmerex.tv
                 return;
             }
 
-            // Nothing to move from when no Selectable is selected.
-            if (_system.currentSelectedGameObject == null || _system.currentSelectedGameObject.GetComponent<Selectable>() == null)
-            {
-                return;
-            }
-
-            if (AppInputWrapper.Instance.DownArrow)
+            if (AppInputWrapper.Instance.DownArrow && IsSelectableSelected())
             {
                 var next = _system.currentSelectedGameObject.GetComponent<Selectable>().FindSelectableOnDown();
                 SelectGameObject(next);
             }
-            else if (AppInputWrapper.Instance.UpArrow)
+            else if (AppInputWrapper.Instance.UpArrow && IsSelectableSelected())
             {
                 var next = _system.currentSelectedGameObject.GetComponent<Selectable>().FindSelectableOnUp();
                 SelectGameObject(next);
             }
+        }
+
+        /// <summary>
+        /// Nothing to move from when no Selectable is selected.
+        /// </summary>
+        private bool IsSelectableSelected()
+        {
+            return _system.currentSelectedGameObject != null && _system.currentSelectedGameObject.GetComponent<Selectable>() != null;
         }
 
         private void SelectGameObject(Component next)
