@@ -136,7 +136,7 @@ namespace com.ultimate.pelmerex.tv
 			}
 			// Every option except Disabled is shown as its numeric enum value in hours, so the
 			// enum values must be hour counts.
-			_textUpdateInterval.text = (int) currentOption + " " + StringConstants.UPDATE_INVTERVAL_HOURS;
+			_textUpdateInterval.text = (int) currentOption + " " + StringConstants.UPDATE_INTERVAL_HOURS;
 		}
 
 		public void ToggleFullScreen()

@@ -29,7 +29,7 @@ namespace com.ultimate.pelmerex.tv
         public const string TITLE_HELP = "Help";
         public const string TITLE_MY_ACCOUNT = "My account";
         public const string UPDATE_INTERVAL_DISABLED = "Disabled";
-        public const string UPDATE_INVTERVAL_HOURS = "hours";
+        public const string UPDATE_INTERVAL_HOURS = "hours";
         public const string WELCOME_TITLE = "Welcome!";
     }
 }
