@@ -106,7 +106,7 @@ namespace com.ultimate.pelmerex.tv {
         }
 
         public static int GetUpdateInterval() {
-            return PlayerPrefs.GetInt(KEY_UPDATE_INTERVAL, 6);
+            return PlayerPrefs.GetInt(KEY_UPDATE_INTERVAL, (int) IntervalEnum.SixHours);
         }
 
         public static void SetPaymentPlan(int paymentPlan) {
