@@ -14,8 +14,7 @@ public class ColorSchemeElement : MonoBehaviour
         // Keeps the element's own alpha so faded or hidden text stays that way after recolouring.
         if (TryGetComponent(out Text text))
         {
-            var currentAlpha = text.color.a;
-            color.a = currentAlpha;
+            color.a = text.color.a;
             text.color = color; 
             return;
         }
@@ -44,15 +43,13 @@ public class ColorSchemeElement : MonoBehaviour
         }
         if (TryGetComponent(out Image image))
         {
-            var currentAlpha = image.color.a;
-            color.a = currentAlpha;
+            color.a = image.color.a;
             image.color = color; 
             return;
         }
         if(TryGetComponent(out RawImage rawImage))
         {
-            var currentAlpha = rawImage.color.a;
-            color.a = currentAlpha;
+            color.a = rawImage.color.a;
             rawImage.color = color; 
         }
     }

@@ -76,13 +76,12 @@ namespace com.ultimate.pelmerex.tv
 		{
 			// Tells whether the block is currently drawn as selected, so only then is the new
 			// colour applied straight away.
-			var previousAlpha = _backgroundImage.color == _backroundColorSelected;
-			var alpha = _backroundColorSelected.a;
+			var isSelected = _backgroundImage.color == _backroundColorSelected;
 			// Only the hue changes; the configured selected alpha is kept.
-			color.a = alpha;
+			color.a = _backroundColorSelected.a;
 			_backroundColorSelected = color;
 			
-			if (previousAlpha)
+			if (isSelected)
 			{
 				_backgroundImage.color = _backroundColorSelected;
 			}
