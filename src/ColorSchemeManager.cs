@@ -60,19 +60,19 @@ public class ColorSchemeManager : MonoBehaviour
             }
             if (instances.Length == 0)
             {
-                GameObject obj = new GameObject();
-                _instance = obj.AddComponent<ColorSchemeManager>();
-                obj.name = "ColorSchemeManager";
+                GameObject managerObject = new GameObject();
+                _instance = managerObject.AddComponent<ColorSchemeManager>();
+                managerObject.name = "ColorSchemeManager";
                 // The created manager survives scene loads so later lookups reuse it.
-                DontDestroyOnLoad(obj);
-                Debug.Log("[Singleton] An _instance of " + typeof(ColorSchemeManager) +
-                        " is needed in the scene, so '" + obj.name +
+                DontDestroyOnLoad(managerObject);
+                Debug.Log("[Singleton] An instance of " + typeof(ColorSchemeManager) +
+                        " is needed in the scene, so '" + managerObject.name +
                         "' was created with DontDestroyOnLoad.");
             }
             else
             {
                 _instance = instances[0];
-                Debug.Log("[Singleton] Using _instance already created: " +
+                Debug.Log("[Singleton] Using instance already created: " +
                         _instance.gameObject.name);
             }
         }

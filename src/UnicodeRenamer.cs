@@ -1863,7 +1863,7 @@ public class UnicodeRenamer : MonoBehaviour
 	{
 		// Each sprite is handled on its own. A bad name is logged and that sprite keeps its
 		// previous unicode, so one bad sprite does not stop the rest.
-		foreach (var i in Asset.spriteInfoList)
+		foreach (var sprite in Asset.spriteInfoList)
 		{
 			try
 			{
@@ -1873,13 +1873,13 @@ public class UnicodeRenamer : MonoBehaviour
 				// throws FormatException. A name made of more than eight hex digits throws
 				// OverflowException instead, which is not caught here. It leaves the loop with the
 				// earlier sprites already changed.
-				i.unicode = int.Parse(i.name, NumberStyles.HexNumber);
+				sprite.unicode = int.Parse(sprite.name, NumberStyles.HexNumber);
 			}
 			catch (System.FormatException)
 			{
 				// Only FormatException lands here. The sprite's unicode is left as it was, so the
 				// log is the only sign that the sprite was skipped.
-				Debug.Log("Invalid Format: "+i.name);
+				Debug.Log("Invalid Format: "+sprite.name);
 			}
 		}
 	}
@@ -1892,27 +1892,27 @@ public class UnicodeRenamer : MonoBehaviour
 	{
 		// As in Rename, a failure on one sprite is logged and the loop moves on to the next
 		// sprite.
-		foreach (var i in Asset.spriteInfoList)
+		foreach (var sprite in Asset.spriteInfoList)
 		{
 			try
 			{
 				// Builds a shortname from the sprite name, so a sprite named "US" becomes
 				// ":flag-us:". ToLower uses the current culture, so under some cultures letters
 				// such as 'I' can lower-case to a character the resolver does not expect.
-				var v = ":flag-" + i.name.ToLower() + ":";
+				var shortname = ":flag-" + sprite.name.ToLower() + ":";
 				// Logs the resolved text before parsing, so the log shows what the resolver
 				// returned even when the parse below then fails.
-				Debug.Log(EmojiNameResolver.ShortnameToCodepoint(v));
+				Debug.Log(EmojiNameResolver.ShortnameToCodepoint(shortname));
 				// The resolver is called a second time for the parse. Only a result that is pure
 				// hexadecimal can be stored. A result holding '-' between code points throws
 				// FormatException and is logged by the catch below.
-				i.unicode = int.Parse(EmojiNameResolver.ShortnameToCodepoint(v), NumberStyles.HexNumber);
+				sprite.unicode = int.Parse(EmojiNameResolver.ShortnameToCodepoint(shortname), NumberStyles.HexNumber);
 			}
 			catch (System.FormatException)
 			{
 				// Catches only FormatException from the parse. Any other exception type from the
 				// resolver is not caught and ends the loop.
-				Debug.Log("Invalid Format: "+i.name);
+				Debug.Log("Invalid Format: "+sprite.name);
 			}
 		}
 	}
@@ -1926,29 +1926,29 @@ public class UnicodeRenamer : MonoBehaviour
 	{
 		// Reverse map from hex code to short name, so that a sprite named by its code can be
 		// looked up.
-		var insertedDict = new Dictionary<string, string>();
+		var shortnameByCode = new Dictionary<string, string>();
 		foreach (var kvp in unicodeMap)
 		{
 			// Add throws ArgumentException if two short names share a code. That aborts the whole
 			// method before anything is logged.
-			insertedDict.Add(kvp.Value, kvp.Key);
+			shortnameByCode.Add(kvp.Value, kvp.Key);
 		}
 
 		var sb = new StringBuilder();
 
-		foreach (var i in Asset.spriteInfoList)
+		foreach (var sprite in Asset.spriteInfoList)
 		{
 			// Lower-cased so that sprite names with upper-case hex digits such as "1F600" still
 			// match the lowercase values in unicodeMap. The lookup is still exact in every other
 			// way: leading zeros and the '-' separators must match too.
-			string name = i.name.ToLower();
-			if (insertedDict.ContainsKey(name))
+			string name = sprite.name.ToLower();
+			if (shortnameByCode.ContainsKey(name))
 			{
 				// Emits a line shaped like {":grinning:", "1f600"}, with the short name wrapped in
 				// colons first and the code second. Every line ends with a comma, including the
 				// last, so the text can be pasted directly into a collection initializer.
 				sb.Append("{\":")
-				  .Append(insertedDict[name])
+				  .Append(shortnameByCode[name])
 				  .Append(":\", \"")
 				  .Append(name)
 				  .Append("\"},")

@@ -133,8 +133,8 @@ namespace com.ultimate.pelmerex.tv
 
             if (Back)
             {
-                var pointerData = new BaseEventData(_eventSystem);
-                ExecuteEvents.Execute(_currentAxis.selectedObject, pointerData, ExecuteEvents.cancelHandler);
+                var cancelEventData = new BaseEventData(_eventSystem);
+                ExecuteEvents.Execute(_currentAxis.selectedObject, cancelEventData, ExecuteEvents.cancelHandler);
             }
         }
 

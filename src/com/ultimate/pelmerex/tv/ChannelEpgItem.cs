@@ -197,13 +197,13 @@ namespace com.ultimate.pelmerex.tv
 				var begin = epgModel.Begin < _beginUnixSeconds ? _beginUnixSeconds : epgModel.Begin;
 				var end = epgModel.End > _endUnixSeconds ? _endUnixSeconds : epgModel.End;
 				CheckForEmptySpace(begin: begin, previousEndUnixTime: previousEndUnixTime);
-				var epgItemPrefab = Instantiate(_epgItemPrefab, _epgContainer.transform);
-				var epgItem = epgItemPrefab.GetComponent<EpgItem>();
+				var epgItemObject = Instantiate(_epgItemPrefab, _epgContainer.transform);
+				var epgItem = epgItemObject.GetComponent<EpgItem>();
 				epgItem.SetEpgModel(epgModel);
 				epgItem.Begin = begin;
 				epgItem.End = end;
 				_epgItemList.Add(epgItem);
-				ChangePrefabWidth(epgItemPrefab, begin, end);
+				ChangePrefabWidth(epgItemObject, begin, end);
 				
 				// The clipped end is tracked; if programmes overlap, the gap is zero or negative
 				// and no filler is added.
@@ -234,19 +234,19 @@ namespace com.ultimate.pelmerex.tv
 				return;
 			}
 
-			var epgItemPrefab = Instantiate(_epgEmptyItemPrefab, _epgContainer.transform);
-			_epgEmptyObjectList.Add(epgItemPrefab);
-			ChangePrefabWidth(epgItemPrefab, previousEndUnixTime, begin);
+			var epgEmptyObject = Instantiate(_epgEmptyItemPrefab, _epgContainer.transform);
+			_epgEmptyObjectList.Add(epgEmptyObject);
+			ChangePrefabWidth(epgEmptyObject, previousEndUnixTime, begin);
 		}
 
-		private void ChangePrefabWidth(GameObject epgItemPrefab, long begin, long end)
+		private void ChangePrefabWidth(GameObject epgObject, long begin, long end)
 		{
-			var rectTransform = epgItemPrefab.GetComponent<RectTransform>();
+			var rectTransform = epgObject.GetComponent<RectTransform>();
 			var rectTransformSizeDelta = rectTransform.sizeDelta;
 			// The prefab width is taken as one hour's width and scaled, e.g. 90 minutes gives 1.5
 			// times the prefab width.
 			rectTransformSizeDelta.x = rectTransformSizeDelta.x * GetHoursDuration(begin: begin, end: end);
-			epgItemPrefab.GetComponent<RectTransform>().sizeDelta = rectTransformSizeDelta;
+			epgObject.GetComponent<RectTransform>().sizeDelta = rectTransformSizeDelta;
 		}
 
 		private float GetHoursDuration(long begin, long end)

@@ -17,18 +17,18 @@ namespace com.ultimate.pelmerex.tv
 		{
 			var currentTimeTicks = beginTimeTicks;
 
-			foreach (var time in _epgTimeText)
+			foreach (var timeText in _epgTimeText)
 			{
 				var timeSpan = TimeSpan.FromTicks(currentTimeTicks);
 				// TimeSpan of absolute ticks gives the time of day, so exactly 00:00 shows the
 				// date instead of an hour.
 				if (timeSpan.Hours == 0 && timeSpan.Minutes == 0)
 				{
-					time.text = DateUtils.GetDayMonthYear(currentTimeTicks);
+					timeText.text = DateUtils.GetDayMonthYear(currentTimeTicks);
 				}
 				else
 				{
-					time.text = DateUtils.GetHourMinute(currentTimeTicks);
+					timeText.text = DateUtils.GetHourMinute(currentTimeTicks);
 				}
 
 				currentTimeTicks += TimeSpan.FromMinutes(30).Ticks;

@@ -145,9 +145,9 @@ namespace com.ultimate.pelmerex.tv
             
             // Slides from the resting Y captured in Awake down to 0 at speed × 10 units per
             // second. The final call snaps to exactly 0.
-            for (var i = _feedMessageRect.anchoredPosition.y; i >= 0; i -= _slideDownSpeed * Time.deltaTime * 10)
+            for (var positionY = _feedMessageRect.anchoredPosition.y; positionY >= 0; positionY -= _slideDownSpeed * Time.deltaTime * 10)
             {
-                SetFeedMessagePositionY(i);
+                SetFeedMessagePositionY(positionY);
                 yield return new WaitForEndOfFrame();
             }
             SetFeedMessagePositionY(0);
@@ -156,21 +156,21 @@ namespace com.ultimate.pelmerex.tv
             StartCoroutine(_fadeOutCourutine);
         }
 
-        private void SetFeedMessagePositionY(float i)
+        private void SetFeedMessagePositionY(float positionY)
         {
             var rectPosition = _feedMessageRect.anchoredPosition;
-            rectPosition.y = i;
+            rectPosition.y = positionY;
             _feedMessageRect.anchoredPosition = rectPosition;
         }
 
         private IEnumerator FadeOutCourutine()
         {
-            var i = 1f;
+            var alpha = 1f;
             // The fade lasts about 1 / speed seconds; a speed of 2 gives 0.5 s.
-            while (i >= 0)
+            while (alpha >= 0)
             {
-                i -= _fadeOutSpeed * Time.deltaTime;
-                _canvasGroup.alpha = i;
+                alpha -= _fadeOutSpeed * Time.deltaTime;
+                _canvasGroup.alpha = alpha;
                 yield return new WaitForEndOfFrame();
             }
             

@@ -13,16 +13,16 @@ namespace com.ultimate.pelmerex.tv {
                 return;
             
             for (int i = 0; i <= 1000; i++) {
-                KeyCode peep;
+                KeyCode keyCode;
                 try {
-                    peep = (KeyCode) i;
+                    keyCode = (KeyCode) i;
                 }
                 catch (InvalidCastException) {
                     continue;
                 }
             
-                if (Singleton<AppInputWrapper>.Instance.GetKeyDown(peep)) {
-                    _keyLogText.text = $"{i}: {peep}";
+                if (Singleton<AppInputWrapper>.Instance.GetKeyDown(keyCode)) {
+                    _keyLogText.text = $"{i}: {keyCode}";
                     break;
                 }
             }

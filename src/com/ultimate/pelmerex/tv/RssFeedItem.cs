@@ -131,7 +131,7 @@ namespace com.ultimate.pelmerex.tv
             _mediaPlayer.OpenMedia(MediaPathType.AbsolutePathOrURL, filePath);
         }
 
-        private void MediaPlayerEventCallback(MediaPlayer arg0, MediaPlayerEvent.EventType type, ErrorCode code)
+        private void MediaPlayerEventCallback(MediaPlayer mediaPlayer, MediaPlayerEvent.EventType type, ErrorCode code)
         {
             // Events from the shared player are ignored while this item is disabled.
             if (_isDisabled) return;
@@ -150,9 +150,9 @@ namespace com.ultimate.pelmerex.tv
         private void ShowImageFromFile(string filePath)
         {
             var fileData = File.ReadAllBytes(filePath);
-            var device = new Texture2D(0, 0, TextureFormat.BGRA32, false);
-            device.LoadImage(fileData);  //..this will auto-resize the texture dimensions.
-            _image.texture = device;
+            var texture = new Texture2D(0, 0, TextureFormat.BGRA32, false);
+            texture.LoadImage(fileData);  //..this will auto-resize the texture dimensions.
+            _image.texture = texture;
             
             // An image is ready immediately, so its load is reported synchronously and its display
             // timer starts here.

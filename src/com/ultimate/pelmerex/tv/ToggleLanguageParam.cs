@@ -21,8 +21,8 @@ namespace com.ultimate.pelmerex.tv
 		{
 			// If the current language is not in the list, IndexOf gives -1 and the first language
 			// is chosen. An empty list would divide by zero.
-			int nextLanguage = (_languages.IndexOf(LocalizationManager.CurrentLanguage) + 1) % _languages.Count;
-			LocalizationManager.CurrentLanguage = _languages [nextLanguage];
+			int nextLanguageIndex = (_languages.IndexOf(LocalizationManager.CurrentLanguage) + 1) % _languages.Count;
+			LocalizationManager.CurrentLanguage = _languages [nextLanguageIndex];
 			CurrentLanguageText.text = LocalizationManager.CurrentLanguage;
 		}
 	}

@@ -150,10 +150,10 @@ namespace com.ultimate.pelmerex.tv
             }
             else if (AppInputWrapper.Instance.AnyKeyDown())
             {
-                string keyCode = AppInputWrapper.GetNumberKeyDown();
-                if (string.IsNullOrEmpty(keyCode)) return;
+                string numberKeyDown = AppInputWrapper.GetNumberKeyDown();
+                if (string.IsNullOrEmpty(numberKeyDown)) return;
 
-                _inputChannelPosition.OnNumberKeyPressed(keyCode);
+                _inputChannelPosition.OnNumberKeyPressed(numberKeyDown);
             }
         }
 
@@ -354,7 +354,7 @@ namespace com.ultimate.pelmerex.tv
         {
             var activeChannelId = ChannelPrefs.GetActiveChannelId();
 
-            LoadChannelsByChannelId();
+            LoadAllChannels();
             SelectChannelById(activeChannelId);
             // An active id missing from the list falls back to the first channel.
             if (_channelModelList.Count != 0 && !_channelModelList.Exists(channel => channel.Id == activeChannelId))
@@ -364,7 +364,7 @@ namespace com.ultimate.pelmerex.tv
             UpdateChannelEpgs();
         }
 
-        private void LoadChannelsByChannelId()
+        private void LoadAllChannels()
         {
             _groupNameText.text = "ALL";
             _channelModelList = DbHelper.GetInstance().GetAllChannels();
