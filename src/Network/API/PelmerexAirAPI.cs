@@ -29,7 +29,7 @@ namespace Network.API
         public static HTTPRequest GetMacWired(string username, string password, PelmerexApiSuccess onSuccess, PelmerexApiError onError)
         {
             var uri = new Uri(string.Format("{0}&username={1}&password={2}&api_key={3}", "https://sso.tvportal.example/misc/light-rest?action=get_macwired", Uri.EscapeDataString(username), Uri.EscapeDataString(password), "YOUR_API_KEY"));
-            return SendGetRequest(uri, onSuccess, onError); ;
+            return SendGetRequest(uri, onSuccess, onError);
         }
         
         public static HTTPRequest GetMacmobileOne(string username, string password, PelmerexApiSuccess onSuccess, PelmerexApiError onError)

@@ -111,7 +111,7 @@ namespace com.ultimate.pelmerex.tv
             var nodeList = xmlDocument.SelectNodes("rss/channel/item");
             if (nodeList == null) return;
 
-            var xmlFileExtension = "";
+            var previousMediaUrl = "";
             for (var i = 0; i < nodeList.Count; i++)
             {
                 var node = nodeList[i];
@@ -119,14 +119,14 @@ namespace com.ultimate.pelmerex.tv
                 // This variable holds the previous item's URL. A repeated URL is not downloaded
                 // again; instead the earlier entry is marked long. For example, items A, A, B give
                 // the URL list [A, B] and long positions [0].
-                if (!mediaUrl.Equals(xmlFileExtension))
+                if (!mediaUrl.Equals(previousMediaUrl))
                 {
                     _rssFeedImageUrlList.Add(mediaUrl);
                 }
                 else
                     _longRssPositionList.Add(_rssFeedImageUrlList.Count - 1);
 
-                xmlFileExtension = mediaUrl;
+                previousMediaUrl = mediaUrl;
             }
 
             LoadMediaByStep();
@@ -242,7 +242,7 @@ namespace com.ultimate.pelmerex.tv
             // The previous item is kept so it can slide out once the new one reports that it has
             // loaded.
             _previousRssFeedItem = _currentRssFeedItem;
-            var feedObject = Instantiate(_rssFeedItemPrefab.gameObject, _rssFeedContainer.transform);
+            var feedObject = Instantiate(_rssFeedItemPrefab, _rssFeedContainer.transform);
            
             _currentRssFeedItem = feedObject.GetComponent<RssFeedItem>();
 

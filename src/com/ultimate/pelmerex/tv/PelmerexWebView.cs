@@ -75,8 +75,7 @@ namespace com.ultimate.pelmerex.tv {
             while (elapsed < duration) {
                 elapsed += Time.unscaledDeltaTime;
 
-                float val = Mathf.Lerp(start, end, Mathf.Pow(elapsed / duration, 2));
-                _webView.Alpha = val;
+                _webView.Alpha = Mathf.Lerp(start, end, Mathf.Pow(elapsed / duration, 2));
 
                 yield return null;
             }
