@@ -38,8 +38,8 @@ namespace com.ultimate.pelmerex.tv
         /// <summary>
         /// Groups with these ids are removed from every downloaded channel list.
         /// </summary>
-        private const int SWISSCOM_CHANNEL_ID = 58;
-        private const int ADULT_CHANNEL_ID = 45;
+        private const int SWISSCOM_GROUP_ID = 58;
+        private const int ADULT_GROUP_ID = 45;
 
         public DataLoadCallback OnDataLoadCallback;
 
@@ -154,13 +154,13 @@ namespace com.ultimate.pelmerex.tv
             // Assumes the first remaining group has at least one channel. That holds only if
             // CheckGroups left a group, since it removes empty ones. The stored active id survives
             // if it still exists after saving; otherwise the first channel becomes active.
-            ChannelPrefs.SetActiveChannelId(GetActiveChannel(tvGroupList[0].GroupChannelDataDto.ChannelList[0].Id));
+            ChannelPrefs.SetActiveChannelId(GetActiveChannelId(tvGroupList[0].GroupChannelDataDto.ChannelList[0].Id));
             // Stored ticks are local time, not UTC.
             ChannelPrefs.SetChannelUpdate(DateTime.Now.Ticks);
             LoadAllChannelEpg();
         }
 
-        private int GetActiveChannel(int defaultValue)
+        private int GetActiveChannelId(int defaultValue)
         {
             var activeId = ChannelPrefs.GetActiveChannelId();
             if (!DbHelper.GetInstance().IsChannelExist(activeId))
@@ -185,7 +185,7 @@ namespace com.ultimate.pelmerex.tv
                 {
                     removeList.Add(groupDto);
                 }
-                else if (groupDto.Id == SWISSCOM_CHANNEL_ID || groupDto.Id == ADULT_CHANNEL_ID)
+                else if (groupDto.Id == SWISSCOM_GROUP_ID || groupDto.Id == ADULT_GROUP_ID)
                 {
                     removeList.Add(groupDto);
                 }

@@ -118,7 +118,7 @@ namespace com.ultimate.pelmerex.tv
 
 		public void SwitchInterval()
 		{
-			var intervals = GetIntervalEnumIndexes();
+			var intervals = GetIntervalValues();
 			// Cycles in enum declaration order and wraps to the first value. A stored value not in
 			// the enum gives IndexOf -1, so the first value is chosen.
 			AppPrefs.SetUpdateInterval(intervals[(Array.IndexOf(intervals, AppPrefs.GetUpdateInterval()) + 1) % intervals.Length]);
@@ -162,16 +162,16 @@ namespace com.ultimate.pelmerex.tv
 		/// Returns the underlying int values, not positions, so enums with gaps still cycle
 		/// correctly.
 		/// </summary>
-		private int[] GetIntervalEnumIndexes()
+		private int[] GetIntervalValues()
 		{
 			var intervalEnumValues=Enum.GetValues(typeof(IntervalEnum));
-			var intervalEnumIndexes=new int[intervalEnumValues.Length];
+			var intervalValues=new int[intervalEnumValues.Length];
             for (var i=0; i<intervalEnumValues.Length; ++i)
             {
-            	intervalEnumIndexes[i]=(int)intervalEnumValues.GetValue(i);
+            	intervalValues[i]=(int)intervalEnumValues.GetValue(i);
             }
             
-            return intervalEnumIndexes;
+            return intervalValues;
 		}
 	}
 }
