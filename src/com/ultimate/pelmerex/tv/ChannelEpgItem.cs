@@ -246,7 +246,7 @@ namespace com.ultimate.pelmerex.tv
 			// The prefab width is taken as one hour's width and scaled, e.g. 90 minutes gives 1.5
 			// times the prefab width.
 			rectTransformSizeDelta.x = rectTransformSizeDelta.x * GetHoursDuration(begin: begin, end: end);
-			epgObject.GetComponent<RectTransform>().sizeDelta = rectTransformSizeDelta;
+			rectTransform.sizeDelta = rectTransformSizeDelta;
 		}
 
 		private float GetHoursDuration(long begin, long end)
